@@ -1,0 +1,30 @@
+using UnityEngine;
+using PathologicalGames;
+public class HPNPCPowerUp : Powerup
+{
+		[SerializeField] GameObject collisionParticles;
+
+		void Update ()
+		{
+				if (Mathf.Abs (transform.position.x) < sphereRadius) {
+						if (transform.position.z < 6f) {
+								if (transform.position.z > 0f) {
+										OnCollected ();
+								}
+						}
+				}
+		}
+
+		public override void ApplyPowerup ()
+		{	
+		GameManager.AwardCredits (bonusAmount);
+		// Gives credits and one extra life together, then plays particles and returns to the pool.
+		GameManager.Player.AddOneLife();
+				Transform expo = PoolManager.Pools ["Particles"].Spawn (collisionParticles, GameManager.Player.transform.position, Quaternion.identity);
+				PoolManager.Pools ["Particles"].Despawn (expo, 2f);
+				
+				// The pickup is detached before being returned to the Powerups pool.
+				transform.parent = null;
+				PoolManager.Pools ["Powerups"].Despawn (transform);		
+		}
+}

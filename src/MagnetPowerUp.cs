@@ -1,0 +1,30 @@
+using UnityEngine;
+using PathologicalGames;
+public class MagnetPowerUp : Powerup
+{
+	[SerializeField] GameObject collisionParticles;
+	
+	void Update ()
+	{
+		if (Mathf.Abs (transform.position.x) < sphereRadius) {
+			if (transform.position.z < 6f) {
+				if (transform.position.z > 0f) {
+					OnCollected ();
+				}
+			}
+		}
+	}
+	
+	public override void ApplyPowerup ()
+	{
+		// Starts magnet mode, which CreditPowerUp reads through magnetOnStatus to pull coins in.
+		GameManager.Player.EnterMagnetMode ();
+		GameManager.AwardCredits (bonusAmount);
+		Transform expo = PoolManager.Pools ["Particles"].Spawn (collisionParticles, GameManager.Player.transform.position, Quaternion.identity);
+		PoolManager.Pools ["Particles"].Despawn (expo, 2f);
+		
+		// The pickup is detached before being returned to the Powerups pool.
+		transform.parent = null;
+		PoolManager.Pools ["Powerups"].Despawn (transform);		
+	}
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class PlaneCubeController : MonoBehaviour
+{
+	private int obstacleLayer = 1 << LayerMask.NameToLayer("Obstacle");
+	private int obstacleLayer1 = 1 << LayerMask.NameToLayer("ChildObstacle");
+
+	private void Start ()
+	{
+	
+	}
+	
+	private void Update () {
+	
+	}
+
+	void OnCollisionExit(Collision collisionInfo)
+	{
+		int collisionLayerMask = 1 << collisionInfo.gameObject.layer;
+		// Layers are compared as single-bit masks. Leaving an Obstacle or ChildObstacle object
+		// snaps this cube back to y = 0.
+		if(collisionLayerMask == obstacleLayer || collisionLayerMask == obstacleLayer1){
+			transform.position = new Vector3(transform.position.x, 0, transform.position.z);
+		}
+	}
+}
