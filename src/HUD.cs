@@ -488,9 +488,7 @@ public class HUD : MonoBehaviour {
         if(GameDatas.shopMagnetModeNum <= 0){
             GameDatas.shopMagnetModeNum = 0;
         }else{
-            // Checks doubleCreditStatus, not a magnet state, so magnet cannot be used while double
-            // credit is active.
-            if(GameManager.Player.doubleCreditStatus){
+            if(GameManager.Player.magnetOnStatus){
                 return;
             }
             GameManager.Player.RegisterMagnetMode();

@@ -832,6 +832,10 @@ public class PlayerControl : MonoBehaviour {
        		transform.eulerAngles = eulerAngle;
 
             CalculateSpeed();
+            if(dashingStatus)
+            {
+                HandlerDashStatus();
+            }
             HandlerCollision();
 
 
@@ -901,8 +905,8 @@ public class PlayerControl : MonoBehaviour {
 
         CancelInvoke("FlickMagnetModeIcon");
 
-        // The magnet's duration grows with the super mode shop level: 10 s plus 2 s per level.
-        magnetTimer = maxMagnetTime + GameDatas.shopSuperModeLevel * 2;
+        // The magnet's duration grows with the magnet shop level: 10 s plus 2 s per level.
+        magnetTimer = maxMagnetTime + GameDatas.shopMagnetModeLevel * 2;
 
         GameManager.instance.HudScreen.SetMagnetModeIconStatus(true);
 
