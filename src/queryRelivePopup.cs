@@ -3,7 +3,6 @@ using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
 using PathologicalGames;
-using UnityEngine.SocialPlatforms;
 /// <summary>
 /// Game-over popup that revives the player for coins or for one rewarded video per run.
 /// </summary>

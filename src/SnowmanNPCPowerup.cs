@@ -1,0 +1,29 @@
+using UnityEngine;
+using PathologicalGames;
+public class SnowmanNPCPowerup : Powerup
+{
+	[SerializeField] GameObject collisionParticles;
+	
+	void Update ()
+	{
+		if (Mathf.Abs (transform.position.x) < sphereRadius) {
+			if (transform.position.z < 6f) {
+				if (transform.position.z > 0f) {
+					OnCollected ();
+				}
+			}
+		}
+	}
+	
+	public override void ApplyPowerup ()
+	{
+		// A crashed snowman counts for the crash score and pays bonusAmount coins.
+		GameManager.Player.HandlerNPCCollision (bonusAmount);
+		Transform expo = PoolManager.Pools ["Particles"].Spawn (collisionParticles, GameManager.Player.transform.position, Quaternion.identity);
+		PoolManager.Pools ["Particles"].Despawn (expo, 2f);
+		
+		// The snowman is detached before being returned to the Powerups pool.
+		transform.parent = null;
+		PoolManager.Pools ["Powerups"].Despawn (transform);
+	}
+}
