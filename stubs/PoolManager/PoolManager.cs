@@ -60,7 +60,7 @@ namespace PathologicalGames
             }
             if (pos.HasValue) { inst.position = pos.Value; inst.rotation = rot.Value; }
             inst.gameObject.SetActive(true);
-            EngineHost.SendMessage(inst.gameObject, "OnSpawned");
+            EngineHost.BroadcastMessage(inst.gameObject, "OnSpawned");
             return inst;
         }
 
@@ -71,7 +71,7 @@ namespace PathologicalGames
             if (instance == null || idle.Contains(instance)) return;
             bool ours = prefabOf.TryGetValue(instance, out var prefab);
             if (!ours && !instance.gameObject.activeSelf) return;
-            EngineHost.SendMessage(instance.gameObject, "OnDespawned");
+            EngineHost.BroadcastMessage(instance.gameObject, "OnDespawned");
             instance.gameObject.SetActive(false);
             if (ours) { idle.Add(instance); free[prefab].Add(instance); }
         }
