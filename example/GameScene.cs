@@ -382,6 +382,9 @@ public class GameScene
 		Button("dashing", Player.EnterDashingMode);
 		Button("multiplier", () => new CreditMultiplier().Apply());
 		Button("clear-inventory", Manager.ClearInventory);
+		Button("relive-now", Manager.OnReliveGamePressed);
+		Button("sky", GameManager.SetRandomColor);
+		Button("gamecenter", GameManager.IOSSubmitScore);
 		Button("close", () => { var p = Live<Popup>(); if (p != null) p.Close(); });
 		Popup("relive-", (queryRelivePopup)null, ("coins", q => q.OnReliveWithCreditPressed()), ("ad", q => q.OnReliveWithAdsPressed()),
 			("cancel", q => { Close(q); q.OnCancelPressed(); }));

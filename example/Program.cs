@@ -62,19 +62,22 @@ public static class Program
 	{
 		var sb = new System.Text.StringBuilder();
 		sb.AppendLine("state: " + GameManager.CurrentState + "   coins: " + GameDatas.totalCoinNum + "   distance: " + GameManager.GetCurrentDistance().ToString("0") + "   lives shown: "
-			+ Children(scene.Hud.transform).Count(t => t.name.StartsWith("Life") && t.gameObject.activeSelf));
+			+ Children(scene.Hud.transform).Count(t => t.name.StartsWith("Life") && t.gameObject.activeSelf) + "   sky: " + (RenderSettings.skybox == null ? "none" : RenderSettings.skybox.name));
 		var screens = Children(scene.Canvas.transform).Where(t => t.gameObject.activeSelf && (t.GetComponent<Popup>() != null
 			|| new[] { scene.MainMenu, scene.Intro, scene.Hud.gameObject, scene.PausePanel }.Contains(t.gameObject))).Select(t => t.name);
 		sb.AppendLine("screens: " + string.Join(", ", screens));
 		foreach (var go in EngineHost.Objects.ToList())
 		{
 			var text = go.GetComponent<Text>();
-			if (text != null && go.activeInHierarchy && !string.IsNullOrEmpty(text.text)) sb.AppendLine("  " + Path(go.transform) + ": " + text.text);
+			if (text != null && go.activeInHierarchy && !string.IsNullOrEmpty(text.text) && Visible(go.transform)) sb.AppendLine("  " + Path(go.transform) + ": " + text.text);
 		}
 		return sb.ToString();
 	}
 
 	static System.Collections.Generic.IEnumerable<Transform> Children(Transform t) { for (int i = 0; i < t.childCount; i++) yield return t.GetChild(i); }
+
+	// A panel faded out (a shop tab not chosen) hides its texts.
+	static bool Visible(Transform t) { return t == null || ((t.GetComponent<CanvasGroup>() == null || t.GetComponent<CanvasGroup>().alpha > 0) && Visible(t.parent)); }
 
 	static string Path(Transform t) { return t.parent == null || t.parent.name == "Canvas" ? t.name : Path(t.parent) + "/" + t.name; }
 }
