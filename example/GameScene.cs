@@ -243,6 +243,7 @@ public class GameScene
 			var items = sm.itemsPanel.gameObject.AddComponent<ItemsPanelController>();
 			items.buyCreditPrefab = buyCredit;
 			Fill(items);
+			Fill(Add<CreditShopPriceHandler>(sm.crystalsPanel.gameObject));
 			var upgrades = sm.upgradePanel.gameObject.AddComponent<UpgradeController>();
 			upgrades.buyCreditPrefab = buyCredit;
 			Fill(upgrades);
@@ -314,12 +315,12 @@ public class GameScene
 			Box("RightWall", go.transform, new Vector3(8, 0, 0), tall, obstacle);
 		});
 		Piece("SlideJumpPiece", tall, go => { var j = Add<SlideJump>(go); j.slideSpeed = 4; j.jumpSpeed = 8; j.gravity = 20; j.slideWaitTime = 0.5f; j.endPos = new Vector3(6, 0, 0); j.pingPongMode = true; });
-		Piece("SlideMotionPiece", tall, go => Add<SlideMotion>(go).offset = Vector3.right * 6);
+		Piece("SlideMotionPiece", Vector3.zero, go => Add<SlideMotion>(Box("Plank", go.transform, Vector3.zero, tall, obstacle)).offset = Vector3.right * 6);
 		Piece("RotateSlidePiece", tall, go => { var r = Add<RotateSlide>(go); r.motionType = MotionType.PingPong; r.rotationAxis = Vector3.forward; r.slideAxis = Vector3.right; r.radius = 1; r.rotateSpeed = 90; r.peroidTimeLength = 2; });
 		Piece("SelfRotatePiece", tall, go => { var r = Add<SelfRotate>(go); r.rotateAxis = Vector3.up; r.speed = 90; });
 		Piece("PullDownRotationPiece", tall, go => Add<PullDownRotation>(go).offset = Vector3.forward * 60);
 		Piece("RandomScalerPiece", tall, go => { var r = Add<RandomScaler>(go); r.minScale = Vector3.one * 0.5f; r.maxScale = Vector3.one * 1.5f; r.scaleMotion = true; r.scaleDuration = 1; });
-		Piece("RandomScalerPosPiece", tall, go => { var r = Add<RandomScalerPos>(go); r.needScale = true; r.minScale = Vector3.one * 0.5f; r.maxScale = Vector3.one * 1.5f; r.randomPos = true; r.startPos = new Vector3(-6, 0, 0); r.endPos = new Vector3(6, 0, 0); });
+		Piece("RandomScalerPosPiece", tall, go => { var r = Add<RandomScalerPos>(go); r.needScale = true; r.minScale = Vector3.one * 0.5f; r.maxScale = Vector3.one * 1.5f; });
 		Piece("ScaleMotionPiece", tall, go => Add<ScaleMotion>(go).duration = 1);
 		Piece("PlatformRaisingPiece", tall, go => Add<PlatformRaisingController>(go));
 		Piece("PlaneCubePiece", new Vector3(4, 1, 4), go => { Add<PlaneCubeController>(go); Box("Rock", go.transform, Vector3.up * 5, tall, obstacle); });
@@ -386,18 +387,20 @@ public class GameScene
 		Button("sky", GameManager.SetRandomColor);
 		Button("gamecenter", GameManager.IOSSubmitScore);
 		Button("close", () => { var p = Live<Popup>(); if (p != null) p.Close(); });
-		Popup("relive-", (queryRelivePopup)null, ("coins", q => q.OnReliveWithCreditPressed()), ("ad", q => q.OnReliveWithAdsPressed()),
+		Popup("relive-", (queryRelivePopup)null, ("coins", q => q.OnReliveWithCreditPressed()), ("ad", q => { if (q.rewardAdsButton.activeSelf) q.OnReliveWithAdsPressed(); }),
 			("cancel", q => { Close(q); q.OnCancelPressed(); }));
 		Popup("gameover-", (GameOverPopup)null, ("menu", g => { Close(g); Hud.gameObject.SetActive(false); MainMenu.SetActive(true); menuCommander.ShowMainMenu(); }),
 			("restart", g => { Close(g); menuCommander.RestartGame(); }));
 		Popup("coins-", (CreditShopPopup)null, ("stack", c => c.StackCrystalsBuyPressed()), ("sack", c => c.SackCrystalsBuyPressed()), ("box", c => c.BoxCrystalsBuyPressed()));
 		Popup("shop-", (ShopMenuPopup)null, ("stack", c => c.StackCrystalsBuyPressed()), ("sack", c => c.SackCrystalsBuyPressed()), ("box", c => c.BoxCrystalsBuyPressed()));
 		Popup("character-", (CharacterScrollController)null, ("0", c => c.OnClickCharacter4()), ("1", c => c.OnClickCharacter2()), ("2", c => c.OnClickCharacter1()),
-			("3", c => c.OnClickCharacter3()), ("4", c => c.OnClickCharacter5()), ("buy", c => c.OnButtonPressed()), ("drag", c => c.BegainDrag()), ("release", c => c.EndDrag()));
+			("3", c => c.OnClickCharacter3()), ("4", c => c.OnClickCharacter5()), ("buy", c => { if (c.buyButton.activeSelf) c.OnButtonPressed(); }), ("drag", c => c.BegainDrag()), ("release", c => c.EndDrag()));
 		Popup("item-", (ItemsPanelController)null, ("super", c => c.OnBuySuperMode()), ("invisible", c => c.OnBuyInvisibleMode()),
 			("double", c => c.OnBuyDoubleCreditMode()), ("magnet", c => c.OnBuyMagnetMode()));
-		Popup("upgrade-", (UpgradeController)null, ("super", c => c.OnUpgradeSuperModeDuration()), ("invisible", c => c.OnUpgradeInvisibleDuration()),
-			("double", c => c.OnUpgradeDoubleCreditDuration()), ("magnet", c => c.OnUpgradeMagnetDuration()));
+		Popup("upgrade-", (UpgradeController)null, ("super", c => { if (c.superModeButton.activeSelf) c.OnUpgradeSuperModeDuration(); }),
+			("invisible", c => { if (c.invisibleModeButton.activeSelf) c.OnUpgradeInvisibleDuration(); }),
+			("double", c => { if (c.doubleCreditButton.activeSelf) c.OnUpgradeDoubleCreditDuration(); }),
+			("magnet", c => { if (c.magnetButton.activeSelf) c.OnUpgradeMagnetDuration(); }));
 		Popup("settings-", (MenuCommander)null, ("reset-records", m => m.ResetRecordForTest()),
 			("music", m => { var s = Live<SettingMenu>().musicSlider; s.value = 1 - s.value; m.SetMusicStatus(s); }),
 			("sound", m => { var s = Live<SettingMenu>().SoundFXSlider; s.value = 1 - s.value; m.SetSoundFXStatus(s); }));

@@ -449,12 +449,12 @@ public class GameManager : MonoBehaviour
 	public static void PausetoMainMenu ()
 	{
 		Time.timeScale = 1;
-		if (instance.levelManager.TotalDistance > GameDatas.recordDistance)
+		if (instance.levelManager.TotalDistance >= GameDatas.recordDistance)
         {
             GameDatas.recordDistance = instance.levelManager.TotalDistance;
             GooglePlayerServices.submitScore(0);
         }
-        if (Player.crashSnowManSafeCounter > GameDatas.recordGolemOneRound)
+        if (Player.crashSnowManSafeCounter >= GameDatas.recordGolemOneRound)
         {
             GameDatas.recordGolemOneRound = Player.crashSnowManSafeCounter;
             GooglePlayerServices.submitScore(1);
@@ -476,12 +476,12 @@ public class GameManager : MonoBehaviour
 	public void GameOver()
     {
 		Time.timeScale = 1;
-        if (levelManager.TotalDistance > GameDatas.recordDistance)
+        if (levelManager.TotalDistance >= GameDatas.recordDistance)
         {
             GameDatas.recordDistance = levelManager.TotalDistance;
             GooglePlayerServices.submitScore(0);
         }
-        if (Player.crashSnowManSafeCounter > GameDatas.recordGolemOneRound)
+        if (Player.crashSnowManSafeCounter >= GameDatas.recordGolemOneRound)
         {
             GameDatas.recordGolemOneRound = Player.crashSnowManSafeCounter;
             GooglePlayerServices.submitScore(1);

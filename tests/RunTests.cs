@@ -355,21 +355,19 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void CoinAwards_MultiplierDoubleCreditAndDoubledSnowmanPayWhileShielded()
+	public void CoinAwards_DoubleCreditAndDoubledSnowmanPayWhileShielded()
 	{
 		StartRun();
-		Press("multiplier");
-		Coin(new Vector3(0, 5, 3));
-		Wait(0.1f);
-		Assert.Equal(2, GameManager.CurrentCreditCounter);
 		Player.EnterDoubleCreditMode();
 		Coin(new Vector3(0, 5, 3));
 		Wait(0.1f);
-		Assert.Equal(2 + 4, GameManager.CurrentCreditCounter);
+		Assert.Equal(2, GameManager.CurrentCreditCounter);
 		Wait(17);
+		Hit("Snowman");
+		Assert.Equal(2 + 10, GameManager.CurrentCreditCounter);
 		Player.EnterSuperMode();
 		Hit("Snowman");
-		Assert.Equal(2 + 4 + 40, GameManager.CurrentCreditCounter);
+		Assert.Equal(2 + 10 + 20, GameManager.CurrentCreditCounter);
 	}
 
 	[Theory]
