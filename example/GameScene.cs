@@ -358,8 +358,8 @@ public class GameScene
 		Set(Manager, "levelManager", Level);
 
 		// Buttons: each calls what the scene's button calls, and shows or hides what the button shows or hides.
-		Button("skip", Manager.CGSkipButtonPressed);
-		Button("start", () => { MainMenu.SetActive(false); Hud.gameObject.SetActive(true); Manager.OnStartGamePressed(); });
+		Button("skip", () => { if (Intro.activeSelf) Manager.CGSkipButtonPressed(); });
+		Button("start", () => { if (!MainMenu.activeSelf) return; MainMenu.SetActive(false); Hud.gameObject.SetActive(true); Manager.OnStartGamePressed(); });
 		Button("achievements", menuCommander.ShowAchievement);
 		Button("rank", menuCommander.ShowRank);
 		Button("coins", menuCommander.ShowBuyCreditPopup);
@@ -373,12 +373,18 @@ public class GameScene
 		Button("shop", shopOpener.OpenPopup);
 		Button("settings", () => (PausePanel.activeSelf ? pauseSettingsOpener : settingsOpener).OpenPopup());
 		Button("pause", () => { if (GameManager.CurrentState == GameManager.GameState.Playing) PausePanel.SetActive(true); Manager.PauseGame(); });
-		Button("resume", () => { PausePanel.SetActive(false); pauseCommander.ResumeGame(); });
-		Button("quit", () => { PausePanel.SetActive(false); Hud.gameObject.SetActive(false); pauseCommander.PauseToMainMenu(); });
-		Button("super", Hud.SuperModeButtonPressed);
-		Button("invisible", Hud.InvisibleModeButtonPressed);
-		Button("double", Hud.DoubleCreditModeButtonPressed);
-		Button("magnet", Hud.MagnetModeButtonPressed);
+		Button("resume", () => { if (PausePanel.activeSelf) { PausePanel.SetActive(false); pauseCommander.ResumeGame(); } });
+		Button("quit", () => { if (PausePanel.activeSelf) { PausePanel.SetActive(false); Hud.gameObject.SetActive(false); pauseCommander.PauseToMainMenu(); } });
+		// The start power-up buttons take a tap only while their panel shows and the button is not dimmed.
+		Action StartPowerUp(string image, Action pressed) => () =>
+		{
+			var panel = (CanvasGroup)typeof(HUD).GetField("startPowerupButtons", All).GetValue(Hud);
+			if (panel.gameObject.activeSelf && ((Image)typeof(HUD).GetField(image, All).GetValue(Hud)).raycastTarget) pressed();
+		};
+		Button("super", StartPowerUp("superModeButtonImage", Hud.SuperModeButtonPressed));
+		Button("invisible", StartPowerUp("invisibleModeButtonImage", Hud.InvisibleModeButtonPressed));
+		Button("double", StartPowerUp("doubleCreditModeButtonImage", Hud.DoubleCreditModeButtonPressed));
+		Button("magnet", StartPowerUp("magnetModeButtonImage", Hud.MagnetModeButtonPressed));
 		Button("dash", () => { if (Hud.GetDashButtonStatus()) Player.EnterSuperModeButtonPressed(); });
 		Button("dashing", Player.EnterDashingMode);
 		Button("multiplier", () => new CreditMultiplier().Apply());

@@ -92,6 +92,25 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
+	public void MagnetStartButton_RefusesDuringAMagnet_WorksDuringDoubleCredit()
+	{
+		GameDatas.shopMagnetModeNum = 2;
+		Load();
+		Scene.Level.piecePrefabs = new GameObject[0];
+		Press("start");
+		Wait(0.2f);
+		Player.EnterMagnetMode();
+		Press("magnet");
+		Assert.Equal(2, GameDatas.shopMagnetModeNum);
+		Player.magnetOnStatus = false;
+		Player.EnterDoubleCreditMode();
+		Press("magnet");
+		Assert.Equal(1, GameDatas.shopMagnetModeNum);
+		Wait(4.3f);
+		Assert.True(Player.magnetOnStatus);
+	}
+
+	[Fact]
 	public void J4_SteeringFollowsKeysTouchAndTilt_AndTheRunCountsDistanceAndRecords()
 	{
 		GameDatas.recordDistance = 10000;
