@@ -100,28 +100,29 @@ public class GameScene
 	static T Ui<T>(string name, Transform parent, bool active = true) where T : Component
 	{
 		var go = Obj(name, parent, active, true);
-		T c = go.GetComponent<T>() ?? go.AddComponent<T>();
-		if (c is MonoBehaviour) Fill(c);
-		return c;
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 
 	// The live component of a type, the newest first (popups are made at run time from their prefabs).
 	public static T Live<T>() where T : Component
 	{
-		for (int i = EngineHost.Objects.Count - 1; i >= 0; i--)
-		{
-			var go = EngineHost.Objects[i];
-			if (go != null && go.activeInHierarchy && go.GetComponent<T>() != null) return go.GetComponent<T>();
-		}
+		var objects = EngineHost.Objects;
+		for (int i = objects.Count - 1; i >= 0; i--)
+			if (objects[i].activeInHierarchy && objects[i].GetComponent<T>() != null) return objects[i].GetComponent<T>();
 		return null;
 	}
 
 	void Button(string name, Action action) { Buttons[name] = action; }
 
-	void Popup<T>(string prefix, T dummy, params (string name, Action<T> act)[] buttons) where T : Component
+	void Popup<T>(string prefix, params (string name, Action<T> act)[] buttons) where T : Component
 	{
 		foreach (var b in buttons)
 			Button(prefix + b.name, () => { var p = Live<T>(); if (p == null) Console.WriteLine("(no such popup open)"); else b.act(p); });
+	}
+
+	static void Hide(Component owner, params string[] children)
+	{
+		foreach (var name in children) owner.transform.Find(name).gameObject.SetActive(false);
 	}
 
 	static void Close(Component c) { c.GetComponent<Popup>().Close(); }
@@ -189,8 +190,7 @@ public class GameScene
 		Set(Hud, "lifeImagePrefab", Prefab("LifeImage", true));
 		Set(Hud, "addCreditTextPrefab", Prefab("AddCoinText", true, typeof(Text)));
 		Fill(Hud);
-		foreach (var hidden in new[] { "superModeIcon", "invisibleModeIcon", "magnetModeIcon", "doubleCreditModeIcon", "LeftButton", "RightButton", "startPowerupButtons", "creditTextTemplete" })
-			hudObj.transform.Find(hidden).gameObject.SetActive(false);
+		Hide(Hud, "superModeIcon", "invisibleModeIcon", "magnetModeIcon", "doubleCreditModeIcon", "LeftButton", "RightButton", "startPowerupButtons", "creditTextTemplete");
 		var infoPopup = Ui<RectTransform>("InfoPopup", ui);
 		var infoText = Ui<Text>("InfoText", infoPopup);
 		var infoEffect = Obj("InfoEffect", infoPopup, false, true);
@@ -203,15 +203,16 @@ public class GameScene
 		// The popups.
 		GameObject buyCredit = PopupPrefab("CoinShopPopup", p =>
 		{
-			Fill(Add<CreditShopPopup>(p));
-			p.GetComponent<CreditShopPopup>().shopPopup = Add<CanvasGroup>(p);
-			foreach (var img in new[] { "stackCrystalsImage", "sackCrystalsImage", "boxCrystalsImage" }) p.transform.Find(img).gameObject.SetActive(false);
+			var coinShop = Add<CreditShopPopup>(p);
+			coinShop.shopPopup = Add<CanvasGroup>(p);
+			Fill(coinShop);
+			Hide(coinShop, "stackCrystalsImage", "sackCrystalsImage", "boxCrystalsImage");
 			Fill(Add<CreditShopPriceHandler>(p));
 		});
 		GameObject gameOver = PopupPrefab("GameOverPopup", p =>
 		{
 			Fill(Add<GameOverPopup>(p));
-			foreach (var n in new[] { "newRecordTextObj", "newGolemRecordTextObj", "newRecordObj" }) p.transform.Find(n).gameObject.SetActive(false);
+			Hide(p.transform, "newRecordTextObj", "newGolemRecordTextObj", "newRecordObj");
 			p.GetComponent<Animator>().AddEvent("Open", 0.5f, "PlayScoreText");
 		});
 		GameObject relive = PopupPrefab("RelivePopup", p =>
@@ -229,7 +230,7 @@ public class GameScene
 			var sm = Add<ShopMenuPopup>(p);
 			sm.shopPopup = Add<CanvasGroup>(p);
 			Fill(sm);
-			foreach (var img in new[] { "stackCrystalsImage", "sackCrystalsImage", "boxCrystalsImage" }) p.transform.Find(img).gameObject.SetActive(false);
+			Hide(sm, "stackCrystalsImage", "sackCrystalsImage", "boxCrystalsImage");
 			foreach (var panel in new[] { sm.characterPanel, sm.itemsPanel, sm.upgradePanel, sm.crystalsPanel }) Add<Toggle>(panel.gameObject).isOn = panel == sm.characterPanel;
 			var chars = sm.characterPanel.gameObject.AddComponent<CharacterScrollController>();
 			chars.buyCreditPrefab = buyCredit;
@@ -284,14 +285,13 @@ public class GameScene
 		datas.powerUpPrefabs = new[] { Pickup<CreditPowerUp>("Coin", powerupLayer, 1), Pickup<DoubleCreditPowerUp>("DoubleCredit", powerupLayer, 5), Pickup<MagnetPowerUp>("Magnet", powerupLayer, 5) };
 
 		var pieces = new List<GameObject>();
-		GameObject Piece(string name, Vector3 size, Action<GameObject> build = null)
+		void Piece(string name, Vector3 size, Action<GameObject> build = null)
 		{
 			var go = Prefab(name);
 			go.layer = obstacle;
-			Add<BoxCollider>(go).size = size;
+			if (size != Vector3.zero) Add<BoxCollider>(go).size = size;
 			build?.Invoke(go);
 			pieces.Add(go);
-			return go;
 		}
 		Vector3 tall = new Vector3(2, 12, 2);
 		Piece("Obstacle", tall);
@@ -305,10 +305,9 @@ public class GameScene
 		foreach (var npc in new[] { Pickup<SnowmanNPCPowerup>("Snowman", npcLayer, 10), Pickup<HPNPCPowerUp>("HPNPC", npcLayer, 5),
 			Pickup<InvisibleNPCPowerUp>("InvisibleNPC", npcLayer, 5), Pickup<ShieldNPCPowerUp>("ShieldNPC", npcLayer, 5) })
 			pieces.Add(npc);
-		Piece("SlidePiece", new Vector3(20, 12, 2), go =>
+		Piece("SlidePiece", Vector3.zero, go =>
 		{
 			var slider = Box("Slider", go.transform, Vector3.zero, tall, obstacle);
-			go.GetComponent<BoxCollider>().size = Vector3.zero;
 			var slide = Add<Slide>(slider);
 			slide.slideSpeed = 6; slide.pingPongMode = true;
 			Box("LeftWall", go.transform, new Vector3(-8, 0, 0), tall, obstacle);
@@ -323,7 +322,7 @@ public class GameScene
 		Piece("RandomScalerPosPiece", tall, go => { var r = Add<RandomScalerPos>(go); r.needScale = true; r.minScale = Vector3.one * 0.5f; r.maxScale = Vector3.one * 1.5f; });
 		Piece("ScaleMotionPiece", tall, go => Add<ScaleMotion>(go).duration = 1);
 		Piece("PlatformRaisingPiece", tall, go => Add<PlatformRaisingController>(go));
-		Piece("PlaneCubePiece", new Vector3(4, 1, 4), go => { Add<PlaneCubeController>(go); Box("Rock", go.transform, Vector3.up * 5, tall, obstacle); });
+		Piece("PlaneCubePiece", new Vector3(4, 1, 4), go => Add<PlaneCubeController>(go));
 		Piece("PendulumPiece", Vector3.zero, go =>
 		{
 			var pendulum = Add<Pendulum>(go);
@@ -374,7 +373,7 @@ public class GameScene
 		Button("settings", () => (PausePanel.activeSelf ? pauseSettingsOpener : settingsOpener).OpenPopup());
 		Button("pause", () => { if (GameManager.CurrentState == GameManager.GameState.Playing) PausePanel.SetActive(true); Manager.PauseGame(); });
 		Button("resume", () => { if (PausePanel.activeSelf) { PausePanel.SetActive(false); pauseCommander.ResumeGame(); } });
-		Button("quit", () => { if (PausePanel.activeSelf) { PausePanel.SetActive(false); Hud.gameObject.SetActive(false); pauseCommander.PauseToMainMenu(); } });
+		Button("quit", () => { if (PausePanel.activeSelf) { PausePanel.SetActive(false); pauseCommander.PauseToMainMenu(); } });
 		// The start power-up buttons take a tap only while their panel shows and the button is not dimmed.
 		Action StartPowerUp(string image, Action pressed) => () =>
 		{
@@ -393,21 +392,21 @@ public class GameScene
 		Button("sky", GameManager.SetRandomColor);
 		Button("gamecenter", GameManager.IOSSubmitScore);
 		Button("close", () => { var p = Live<Popup>(); if (p != null) p.Close(); });
-		Popup("relive-", (queryRelivePopup)null, ("coins", q => q.OnReliveWithCreditPressed()), ("ad", q => { if (q.rewardAdsButton.activeSelf) q.OnReliveWithAdsPressed(); }),
+		Popup<queryRelivePopup>("relive-", ("coins", q => q.OnReliveWithCreditPressed()), ("ad", q => { if (q.rewardAdsButton.activeSelf) q.OnReliveWithAdsPressed(); }),
 			("cancel", q => { Close(q); q.OnCancelPressed(); }));
-		Popup("gameover-", (GameOverPopup)null, ("menu", g => { Close(g); Hud.gameObject.SetActive(false); MainMenu.SetActive(true); menuCommander.ShowMainMenu(); }),
+		Popup<GameOverPopup>("gameover-", ("menu", g => { Close(g); menuCommander.ShowMainMenu(); }),
 			("restart", g => { Close(g); menuCommander.RestartGame(); }));
-		Popup("coins-", (CreditShopPopup)null, ("stack", c => c.StackCrystalsBuyPressed()), ("sack", c => c.SackCrystalsBuyPressed()), ("box", c => c.BoxCrystalsBuyPressed()));
-		Popup("shop-", (ShopMenuPopup)null, ("stack", c => c.StackCrystalsBuyPressed()), ("sack", c => c.SackCrystalsBuyPressed()), ("box", c => c.BoxCrystalsBuyPressed()));
-		Popup("character-", (CharacterScrollController)null, ("0", c => c.OnClickCharacter4()), ("1", c => c.OnClickCharacter2()), ("2", c => c.OnClickCharacter1()),
+		Popup<CreditShopPopup>("coins-", ("stack", c => c.StackCrystalsBuyPressed()), ("sack", c => c.SackCrystalsBuyPressed()), ("box", c => c.BoxCrystalsBuyPressed()));
+		Popup<ShopMenuPopup>("shop-", ("stack", c => c.StackCrystalsBuyPressed()), ("sack", c => c.SackCrystalsBuyPressed()), ("box", c => c.BoxCrystalsBuyPressed()));
+		Popup<CharacterScrollController>("character-", ("0", c => c.OnClickCharacter4()), ("1", c => c.OnClickCharacter2()), ("2", c => c.OnClickCharacter1()),
 			("3", c => c.OnClickCharacter3()), ("4", c => c.OnClickCharacter5()), ("buy", c => { if (c.buyButton.activeSelf) c.OnButtonPressed(); }), ("drag", c => c.BegainDrag()), ("release", c => c.EndDrag()));
-		Popup("item-", (ItemsPanelController)null, ("super", c => c.OnBuySuperMode()), ("invisible", c => c.OnBuyInvisibleMode()),
+		Popup<ItemsPanelController>("item-", ("super", c => c.OnBuySuperMode()), ("invisible", c => c.OnBuyInvisibleMode()),
 			("double", c => c.OnBuyDoubleCreditMode()), ("magnet", c => c.OnBuyMagnetMode()));
-		Popup("upgrade-", (UpgradeController)null, ("super", c => { if (c.superModeButton.activeSelf) c.OnUpgradeSuperModeDuration(); }),
+		Popup<UpgradeController>("upgrade-", ("super", c => { if (c.superModeButton.activeSelf) c.OnUpgradeSuperModeDuration(); }),
 			("invisible", c => { if (c.invisibleModeButton.activeSelf) c.OnUpgradeInvisibleDuration(); }),
 			("double", c => { if (c.doubleCreditButton.activeSelf) c.OnUpgradeDoubleCreditDuration(); }),
 			("magnet", c => { if (c.magnetButton.activeSelf) c.OnUpgradeMagnetDuration(); }));
-		Popup("settings-", (MenuCommander)null, ("reset-records", m => m.ResetRecordForTest()),
+		Popup<MenuCommander>("settings-", ("reset-records", m => m.ResetRecordForTest()),
 			("music", m => { var s = Live<SettingMenu>().musicSlider; s.value = 1 - s.value; m.SetMusicStatus(s); }),
 			("sound", m => { var s = Live<SettingMenu>().SoundFXSlider; s.value = 1 - s.value; m.SetSoundFXStatus(s); }));
 		ToggleGroup<ShopMenuPopup>(("tab-characters", s => s.characterPanel.GetComponent<Toggle>(), (s, on) => s.CharacterButtonPressed(on)),

@@ -38,13 +38,13 @@ public abstract class GameTest : System.IDisposable
 	protected void Wait(float seconds) { Do("wait", seconds.ToString(CultureInfo.InvariantCulture)); }
 	protected string ShownScreen() { return Program.Screen(Scene); }
 
-	// From the menu into a run, past the fly-in; the level lays no random pieces unless asked, so a test lays its own.
-	protected void StartRun(bool randomLevel = false)
+	// From the menu into a run, past the fly-in unless told; the level lays no random pieces, so a test lays its own.
+	protected void StartRun(float seconds = 4.5f)
 	{
 		Load();
-		if (!randomLevel) Scene.Level.piecePrefabs = new GameObject[0];
+		Scene.Level.piecePrefabs = new GameObject[0];
 		Press("start");
-		Wait(4.5f);
+		Wait(seconds);
 	}
 
 	protected static T Get<T>(object o, string field)

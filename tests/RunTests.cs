@@ -73,10 +73,7 @@ public class RunTests : GameTest
 	public void J3_StartingARunFliesTheCharacterInAndSpendsQueuedStartPowerUps()
 	{
 		GameDatas.shopSuperModeNum = 1;
-		Load();
-		Scene.Level.piecePrefabs = new GameObject[0];
-		Press("start");
-		Wait(0.2f);
+		StartRun(0.2f);
 		Assert.True(Scene.Hud.gameObject.activeSelf);
 		Assert.False(Scene.MainMenu.activeSelf);
 		Assert.True(Get<CanvasGroup>(Scene.Hud, "startPowerupButtons").gameObject.activeSelf);
@@ -95,10 +92,7 @@ public class RunTests : GameTest
 	public void MagnetStartButton_RefusesDuringAMagnet_WorksDuringDoubleCredit()
 	{
 		GameDatas.shopMagnetModeNum = 2;
-		Load();
-		Scene.Level.piecePrefabs = new GameObject[0];
-		Press("start");
-		Wait(0.2f);
+		StartRun(0.2f);
 		Player.EnterMagnetMode();
 		Press("magnet");
 		Assert.Equal(2, GameDatas.shopMagnetModeNum);
