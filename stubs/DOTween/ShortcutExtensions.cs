@@ -95,7 +95,7 @@ namespace DG.Tweening
         }
 
         // Completes the live tweens on this target (end values, then OnComplete).
-        public static int DOComplete(this Component target, bool withCallbacks = false)
+        public static int DOComplete(this Component target, bool withCallbacks)
         {
             var mine = DOTween.active.FindAll(t => t.target == (object)target);
             foreach (var t in mine) DOTween.Complete(t);

@@ -4,12 +4,11 @@ using System.Collections.Generic;
 
 public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 {
-    public bool IsConnected { get; private set; }
     public HashSet<string> UnlockedAchievements { get; } = new HashSet<string>();
     public Dictionary<string, long> Scores { get; } = new Dictionary<string, long>();  // leaderboard -> best submitted score
 
-    public void Connect() { IsConnected = true; Console.WriteLine("[play games] connect"); }
-    public void Disconnect() { IsConnected = false; Console.WriteLine("[play games] disconnect"); }
+    public void Connect() { Console.WriteLine("[play games] connect"); }
+    public void Disconnect() { Console.WriteLine("[play games] disconnect"); }
 
     public void UnlockAchievement(string id)
     {

@@ -15,7 +15,6 @@ public class BillingResult
 
 public class GoogleProductTemplate
 {
-    public string SKU;
     public string PriceCurrencyCode;
     public float Price;
 }
@@ -39,13 +38,12 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 
     public StoreInventory Inventory { get; } = new StoreInventory();
     public StoreInventory inventory { get { return Inventory; } }
-    public bool IsConnected { get; private set; }
-    public List<string> Products { get; } = new List<string>();
 
     // Test only: a Purchase succeeds (and owns the product, so its Consume succeeds too).
     public bool TestPaymentsSucceed { get; set; }
 
-    public void AddProduct(string sku) { if (!Products.Contains(sku)) Products.Add(sku); }
+    // The products are named for a store to describe; none connects here, so nothing comes of it.
+    public void AddProduct(string sku) { }
 
     // No store here: it stays unconnected and no products or prices arrive.
     public void Connect() { Console.WriteLine("[store] connect: no store here, not connected"); }
@@ -74,8 +72,7 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
     // Test only: as if the store connected and sent these products' details; raises OnProductsLoaded.
     public void TestConnect(params (string sku, string currency, float price)[] products)
     {
-        IsConnected = true;
-        foreach (var p in products) Inventory.products[p.sku] = new GoogleProductTemplate { SKU = p.sku, PriceCurrencyCode = p.currency, Price = p.price };
+        foreach (var p in products) Inventory.products[p.sku] = new GoogleProductTemplate { PriceCurrencyCode = p.currency, Price = p.price };
         OnProductsLoaded?.Invoke();
     }
 

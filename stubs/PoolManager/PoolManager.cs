@@ -26,7 +26,7 @@ namespace PathologicalGames
         {
             get
             {
-                if (!all.TryGetValue(poolName, out var pool)) all[poolName] = pool = new SpawnPool(poolName);
+                if (!all.TryGetValue(poolName, out var pool)) all[poolName] = pool = new SpawnPool();
                 return pool;
             }
         }
@@ -34,13 +34,12 @@ namespace PathologicalGames
 
     public class SpawnPool
     {
-        public readonly string poolName;
         readonly Dictionary<GameObject, List<Transform>> free = new Dictionary<GameObject, List<Transform>>();
         readonly Dictionary<Transform, GameObject> prefabOf = new Dictionary<Transform, GameObject>();
         readonly HashSet<Transform> idle = new HashSet<Transform>();
         readonly List<KeyValuePair<Transform, float>> timed = new List<KeyValuePair<Transform, float>>();
 
-        internal SpawnPool(string name) { poolName = name; }
+        internal SpawnPool() { }
 
         // Reuses a despawned instance of the prefab or makes one; activates it and sends OnSpawned.
         public Transform Spawn(GameObject prefab) { return Spawn(prefab, null, null); }
@@ -55,7 +54,7 @@ namespace PathologicalGames
             if (list.Count > 0) { inst = list[list.Count - 1]; list.RemoveAt(list.Count - 1); idle.Remove(inst); }
             else
             {
-                inst = ((GameObject)Object.Instantiate(prefab)).transform;
+                inst = Object.Instantiate(prefab).transform;
                 prefabOf[inst] = prefab;
             }
             if (pos.HasValue) { inst.position = pos.Value; inst.rotation = rot.Value; }

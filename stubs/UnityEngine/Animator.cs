@@ -31,7 +31,7 @@ namespace UnityEngine
 
         // First activation: the default state starts.
         internal override void HostAwake() { if (state == null) Begin(defaultState); }
-        internal override void Cloned(Dictionary<Object, Object> map)
+        internal override void Cloned()
         {
             ints = new Dictionary<string, int>(ints); bools = new Dictionary<string, bool>(bools);
             weights = new Dictionary<int, float>(weights); events = new List<(string, float, string)>(events);

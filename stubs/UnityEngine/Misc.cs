@@ -9,21 +9,16 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1;
     }
 
     public enum KeyCode
     {
-        None = 0, Return = 13, Escape = 27, Space = 32,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow
+        J = 106
     }
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
     }
 
@@ -59,21 +54,16 @@ namespace UnityEngine
         public static bool isMobilePlatform { get; set; }
     }
 
-    // Camera.main: the first active camera tagged "MainCamera", or else the first active camera of the scene.
+    // Camera.main: the first active camera of the scene.
     public class Camera : Behaviour
     {
         public static Camera main
         {
             get
             {
-                Camera first = null;
                 foreach (var c in EngineHost.Components)
-                    if (c is Camera cam && cam.isActiveAndEnabled && !cam.destroyed)
-                    {
-                        if (cam.gameObject.tag == "MainCamera") return cam;
-                        first = first ?? cam;
-                    }
-                return first;
+                    if (c is Camera cam && cam.go.activeInHierarchy && !cam.destroyed) return cam;
+                return null;
             }
         }
     }
@@ -89,14 +79,12 @@ namespace UnityEngine
     public class Material : Object
     {
         public Material() { name = "Material"; }
-        public Material(string name) { this.name = name; }
     }
 
     public class Sprite : Object { }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
     }
     public class MeshRenderer : Renderer { }

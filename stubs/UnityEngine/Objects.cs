@@ -10,21 +10,16 @@ namespace UnityEngine
     {
         public virtual string name { get; set; }
         internal bool destroyed;
-        public int GetInstanceID() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         // As in the engine, a destroyed object compares equal to null.
         public static bool operator ==(Object a, Object b) => ReferenceEquals(a, b) || (Dead(a) && Dead(b));
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !Dead(o);
         static bool Dead(Object o) => ReferenceEquals(o, null) || o.destroyed;
-        public override string ToString() => $"{name} ({GetType().FullName})";
         internal virtual Object CloneObject() => (Object)MemberwiseClone();
 
-        public static T Instantiate<T>(T original) where T : Object => EngineHost.Clone(original, null, false, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => EngineHost.Clone(original, null, false, (position, rotation));
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object
-            => EngineHost.Clone(original, parent, worldPositionStays, null);
-        public static void Destroy(Object obj, float t = 0) => EngineHost.DestroyLater(obj, t);
+        public static GameObject Instantiate(GameObject original) => EngineHost.Clone(original, null);
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
+            => EngineHost.Clone(original, (position, rotation));
+        public static void Destroy(GameObject obj) => EngineHost.DestroyLater(obj);
     }
 
     public sealed class GameObject : Object
@@ -33,9 +28,7 @@ namespace UnityEngine
         internal Transform tr;
         internal bool active = true, prefabRoot;
         public int layer;
-        public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -84,10 +77,10 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        public T[] GetComponentsInChildren<T>()
         {
             var list = new List<T>();
-            void Walk(GameObject g) { if (!includeInactive && !g.active) return; foreach (var c in g.comps) if (c is T t) list.Add(t); foreach (var ch in g.tr.children) Walk(ch.gameObject); }
+            void Walk(GameObject g) { if (!g.active) return; foreach (var c in g.comps) if (c is T t) list.Add(t); foreach (var ch in g.tr.children) Walk(ch.gameObject); }
             Walk(this);
             return list.ToArray();
         }
@@ -108,22 +101,14 @@ namespace UnityEngine
         public Transform transform => go.tr;
         public override string name { get => go.name; set => go.name = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
         internal virtual void HostAwake() { }
-        internal virtual void Cloned(Dictionary<Object, Object> map) { }
+        internal virtual void Cloned() { }
     }
 
     public class Behaviour : Component
     {
-        bool on = true;
         internal bool enableSent;
-        public bool enabled
-        {
-            get => on;
-            set { if (on == value) return; on = value; EngineHost.EnabledChanged(this); }
-        }
-        public bool isActiveAndEnabled => on && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -135,10 +120,9 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
     }
 
-    public class YieldInstruction { }
-    public sealed class Coroutine : YieldInstruction { internal bool dead; }
+    public sealed class Coroutine { internal bool dead; }
     // Waits on scaled time.
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }

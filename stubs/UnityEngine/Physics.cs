@@ -7,9 +7,8 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        public bool enabled = true;
         internal virtual bool Box(out Vector3 min, out Vector3 max) { min = max = Vector3.zero; return false; }
-        internal bool Live => enabled && !destroyed && go.activeInHierarchy;
+        internal bool Live => !destroyed && go.activeInHierarchy;
     }
 
     // An axis-aligned box: the transform's position plus center, both scaled by the lossy scale; rotation is ignored.
@@ -29,16 +28,13 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point, normal;
         public float distance;
-        public Transform transform => collider?.transform;
     }
 
     public class Collision
     {
         public Collider collider;
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public struct LayerMask
@@ -49,7 +45,6 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~4;
         static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
 
         static IEnumerable<(Collider c, Vector3 min, Vector3 max)> Boxes(int mask)
@@ -76,22 +71,20 @@ namespace UnityEngine
         }
 
         // Nearest box hit along the ray within maxDistance; boxes holding the origin are not hit.
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default; var d = direction.normalized; bool found = false;
             foreach (var (c, min, max) in Boxes(layerMask))
                 if (Slab(origin, d, min, max, out var t0, out _) && t0 > 0 && t0 <= maxDistance && (!found || t0 < hitInfo.distance))
                 {
                     found = true;
-                    hitInfo = new RaycastHit { collider = c, distance = t0, point = origin + d * t0, normal = -d };
+                    hitInfo = new RaycastHit { collider = c, distance = t0 };
                 }
             return found;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(origin, direction, out _, maxDistance, layerMask);
 
         // A sphere swept along the ray: the nearest box it touches; boxes it already overlaps at the start are left out.
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default; var d = direction.normalized; bool found = false;
             var r3 = new Vector3(radius, radius, radius);
@@ -110,13 +103,12 @@ namespace UnityEngine
                 else hi = lo;
                 if (found && hi >= hitInfo.distance) continue;
                 found = true;
-                var centre = origin + d * hi;
-                hitInfo = new RaycastHit { collider = c, distance = hi, point = Clamp(centre, min, max), normal = (centre - Clamp(centre, min, max)).normalized };
+                hitInfo = new RaycastHit { collider = c, distance = hi };
             }
             return found;
         }
 
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
+        public static bool CheckSphere(Vector3 position, float radius, int layerMask)
         {
             foreach (var (_, min, max) in Boxes(layerMask)) if (Dist(position, min, max) <= radius) return true;
             return false;

@@ -44,15 +44,10 @@ namespace UnityEngine
         static T Get<T>(string key, T def) => Values.TryGetValue(key, out var v) && v is T t ? t : def;
         static void Set(string key, object v) { Values[key] = v; Write(); }
 
-        public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0) => Get(key, defaultValue);
-        public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
+        public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);
+        public static float GetFloat(string key, float defaultValue) => Get(key, defaultValue);
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Write(); }
         public static void DeleteAll() { Values.Clear(); Write(); }
-        public static void Save() => Write();
     }
 }

@@ -14,9 +14,8 @@ namespace UnityEngine
         public Transform parent { get => parent_; set => SetParent(value, true); }
 
         public Vector3 localPosition { get => lp; set => lp = value; }
-        public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles { set => lr = Quaternion.Euler(value); }
         public Vector3 position
         {
             get => parent_ == null ? lp : parent_.TransformPoint(lp);
@@ -73,11 +72,7 @@ namespace UnityEngine
         }
 
         public void Translate(Vector3 v, Space relativeTo = Space.Self) => position += relativeTo == Space.World ? v : rotation * v;
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            var q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) lr = lr * q; else rotation = q * rotation;
-        }
+        public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers);
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             var q = Quaternion.AngleAxis(angle, axis);

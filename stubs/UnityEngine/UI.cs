@@ -14,10 +14,7 @@ namespace UnityEngine.UI
         public string text = "";
     }
 
-    public class Image : Graphic
-    {
-        public Sprite sprite;
-    }
+    public class Image : Graphic { }
 
     public class Slider : Behaviour
     {
