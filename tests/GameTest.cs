@@ -68,6 +68,21 @@ public abstract class GameTest : System.IDisposable
 		throw new System.ArgumentException(prefabName);
 	}
 
+	// An obstacle (or pickup) in the character's way for one frame, then gone.
+	protected void Hit(string piece)
+	{
+		var o = Lay(piece, new Vector3(0, 0, 3));
+		Program.Run(Scene, 1);
+		o.SetActive(false);
+		Program.Run(Scene, 1);
+	}
+
+	protected void KnockOut()
+	{
+		for (int i = 0; i < 10 && Player.Speed > 0; i++) Hit("Obstacle");
+		Wait(2);
+	}
+
 	protected GameObject Coin(Vector3 position)
 	{
 		var coin = Object.Instantiate(GameDatas.instance.powerUpPrefabs[0], position, Quaternion.identity);

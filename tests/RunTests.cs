@@ -6,21 +6,6 @@ using Xunit;
 
 public class RunTests : GameTest
 {
-	// An obstacle (or pickup) in the character's way for one frame, then gone.
-	void Hit(string piece, float x = 0)
-	{
-		var o = Lay(piece, new Vector3(x, 0, 3));
-		Program.Run(Scene, 1);
-		o.SetActive(false);
-		Program.Run(Scene, 1);
-	}
-
-	void KnockOut()
-	{
-		for (int i = 0; i < 10 && Player.Speed > 0; i++) Hit("Obstacle");
-		Wait(2);
-	}
-
 	int LivesShown { get { return Get<GameObject[]>(Scene.Hud, "activeLifeImages").Count(l => l.activeSelf); } }
 	string Info { get { return Scene.Manager.infoText.text; } }
 

@@ -20,8 +20,7 @@ public class ServicesTests : GameTest
 		StartRun();
 		for (int i = 1; i <= 41; i++)
 		{
-			Lay("Snowman", new Vector3(0, 0, 3));
-			Run(1);
+			Hit("Snowman");
 			if (i == 11) Assert.Equal(new[] { GameDatas.achievement2Str }, PlayGames.UnlockedAchievements);
 			if (i == 29) Assert.DoesNotContain(GameDatas.achievement3Str, PlayGames.UnlockedAchievements);
 		}
@@ -48,12 +47,7 @@ public class ServicesTests : GameTest
 		StartRun();
 		var whileShown = (music: -1f, sound: -1f);
 		GoogleMobileAd.OnInterstitialOpened += () => whileShown = (MasterAudio.PlaylistMasterVolume, MasterAudio.MasterVolumeLevel);
-		for (int i = 0; i < 10 && Player.Speed > 0; i++)
-		{
-			Lay("Obstacle", new Vector3(0, 0, 3));
-			Run(1);
-		}
-		Wait(2);
+		KnockOut();
 		Press("relive-cancel");
 		Assert.Equal(1, GoogleMobileAd.InterstitialsShown);
 		Assert.Equal((0f, 0f), whileShown);
