@@ -72,22 +72,22 @@ public class CreditShopPopup : MonoBehaviour {
 	
 	       case "speeddasher.stackcoins":
            stackCrystalsImage.gameObject.SetActive(true);
-           // Move and scale both last 1s, so the image reaches scale 0.3 as it arrives. Only the
-           // move triggers the reset, so the scale tween finishes with it.
-           stackCrystalsImage.DOAnchorPos(crystalsNum.anchoredPosition, 1f).OnComplete(resetCrystalsImagePos);
+           // Move and scale both last 1s, so the image reaches scale 0.3 as it arrives. The scale
+           // tween runs first, so it has ended when the move's reset restores the scale.
             stackCrystalsImage.DOScale(Vector3.one * 0.3f, 1f);
+           stackCrystalsImage.DOAnchorPos(crystalsNum.anchoredPosition, 1f).OnComplete(resetCrystalsImagePos);
                 break;
 	
 		    case "speeddasher.sackcoins":
             sackCrystalsImage.gameObject.SetActive(true);
-            sackCrystalsImage.DOAnchorPos(crystalsNum.anchoredPosition, 1f).OnComplete(resetCrystalsImagePos);
             sackCrystalsImage.DOScale(Vector3.one * 0.3f, 1f);
+            sackCrystalsImage.DOAnchorPos(crystalsNum.anchoredPosition, 1f).OnComplete(resetCrystalsImagePos);
 		        break;
 	
 		    case "speeddasher.boxcoins":
             boxCrystalsImage.gameObject.SetActive(true);
-            boxCrystalsImage.DOAnchorPos(crystalsNum.anchoredPosition, 1f).OnComplete(resetCrystalsImagePos);
             boxCrystalsImage.DOScale(Vector3.one * 0.3f, 1f);
+            boxCrystalsImage.DOAnchorPos(crystalsNum.anchoredPosition, 1f).OnComplete(resetCrystalsImagePos);
                 break;
 		}
 	}

@@ -266,6 +266,13 @@ public class GameManager : MonoBehaviour
     void EnterReliveGame()
     {
         player.Relive();
+		GameDatas.totalReliveCounter++;
+        if (GameDatas.achievement8 == 0 && GameDatas.totalReliveCounter > 20)
+        {
+            GameDatas.achievement8 = 1;
+            ShowInfo("Middle Reviver achieved", true);
+            SA_Singleton<GooglePlayManager>.Instance.UnlockAchievement(GameDatas.achievement8Str);
+        }
 
         if (GameDatas.recordDistance == 0)
         {
@@ -283,13 +290,6 @@ public class GameManager : MonoBehaviour
 
     void ReliveStarting()
     {
-		GameDatas.totalReliveCounter++;
-        if (GameDatas.achievement8 == 0 && GameDatas.totalReliveCounter > 20)
-        {
-            GameDatas.achievement8 = 1;
-            ShowInfo("Middle Reviver achieved", true);
-            SA_Singleton<GooglePlayManager>.Instance.UnlockAchievement(GameDatas.achievement8Str);
-        }
         state = GameState.Playing;
         player.gameObject.SetActive(true);
 		ScreenFaderFadeOut (1.0f);

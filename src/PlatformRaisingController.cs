@@ -7,9 +7,19 @@ public class PlatformRaisingController : MonoBehaviour
 	private bool isRaising;
 	private float raiseUpVelocity;
 	public float raiseUpAcceleration = 70f;
+	private Vector3 startScale;
 
-	private void Start ()
+	private void Awake ()
 	{
+		startScale = transform.localScale;
+	}
+
+	// A pooled piece is laid again: it starts as a new one does.
+	private void OnSpawned ()
+	{
+		transform.localScale = startScale;
+		isRaising = needDisappear = false;
+		raiseUpVelocity = 0;
 		// About 25% sink 5 units, 25% sink 10, 20% raise later, and the remaining 30% stay where
 		// they are.
 		float randomValue = Random.value;

@@ -37,8 +37,11 @@ public class PowerupSpawner : MonoBehaviour {
 	private const float magnetChance = 0.05f;
 	
 
-	void Start ()
+	// A pooled row is laid again: the pickups left from its last use go, and new ones are laid.
+	void OnSpawned ()
 	{
+		foreach (Powerup leftOver in GetComponentsInChildren<Powerup> ())
+			Destroy (leftOver.gameObject);
 		SpawnPowerups ();
 	}
 	

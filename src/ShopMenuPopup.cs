@@ -116,16 +116,19 @@ public class ShopMenuPopup : MonoBehaviour
 	}
 	/// <summary>
 	/// This is the OnComplete target of the pack fly animation. It hides the image, restores its
-	/// start position, refreshes the total and plays the coin sound.
+	/// start position and scale, refreshes the total and plays the coin sound.
 	/// </summary>
 	private void resetCrystalsImagePos ()
 	{
 		stackCrystalsImage.gameObject.SetActive (false);
 		stackCrystalsImage.anchoredPosition = stackCrystalsImageOriPos;
+		stackCrystalsImage.transform.localScale = Vector3.one;
 		sackCrystalsImage.gameObject.SetActive (false);
 		sackCrystalsImage.anchoredPosition = sackCrystalsImageOriPos;
+		sackCrystalsImage.transform.localScale = Vector3.one;
 		boxCrystalsImage.gameObject.SetActive (false);
 		boxCrystalsImage.anchoredPosition = boxCrystalsImageOriPos;
+		boxCrystalsImage.transform.localScale = Vector3.one;
 		totalCrystalNumText.text = GameDatas.totalCoinNum.ToString ();
 		GameManager.PlaySoundFX ("Pickup_Coins");
 	}
@@ -141,18 +144,18 @@ public class ShopMenuPopup : MonoBehaviour
 						stackCrystalsImage.gameObject.SetActive (true);
 						// The image flies to the coin counter over 1 s while shrinking to 30 % of
 						// its size.
-						stackCrystalsImage.DOAnchorPos (crystalsNum.anchoredPosition, 1f).OnComplete (resetCrystalsImagePos);
 						stackCrystalsImage.DOScale (Vector3.one * 0.3f, 1f);
+						stackCrystalsImage.DOAnchorPos (crystalsNum.anchoredPosition, 1f).OnComplete (resetCrystalsImagePos);
 						break;
 				case "speeddasher.sackcoins":
 						sackCrystalsImage.gameObject.SetActive (true);
-						sackCrystalsImage.DOAnchorPos (crystalsNum.anchoredPosition, 1f).OnComplete (resetCrystalsImagePos);
 						sackCrystalsImage.DOScale (Vector3.one * 0.3f, 1f);
+						sackCrystalsImage.DOAnchorPos (crystalsNum.anchoredPosition, 1f).OnComplete (resetCrystalsImagePos);
 						break;
 				case "speeddasher.boxcoins":
 						boxCrystalsImage.gameObject.SetActive (true);
-						boxCrystalsImage.DOAnchorPos (crystalsNum.anchoredPosition, 1f).OnComplete (resetCrystalsImagePos);
 						boxCrystalsImage.DOScale (Vector3.one * 0.3f, 1f);
+						boxCrystalsImage.DOAnchorPos (crystalsNum.anchoredPosition, 1f).OnComplete (resetCrystalsImagePos);
 						break;
 				}
 	}

@@ -144,6 +144,13 @@ public class RunTests : GameTest
 		Assert.False(Player.invisibaleStatus);
 		Assert.False(Player.superModeStatus);
 		Assert.False(Get<GameObject>(Scene.Hud, "magnetModeIcon").activeSelf);
+		// Laid again from the pool, a row lays its pickups anew, with none left over from its last use.
+		var before = row.GetComponentsInChildren<Powerup>();
+		PathologicalGames.PoolManager.Pools["Obstacles"].Despawn(row.transform);
+		Assert.Same(row, Lay("CoinRow", new Vector3(0, 0, 100)));
+		Wait(0.1f);
+		Assert.NotEmpty(row.GetComponentsInChildren<Powerup>());
+		Assert.Empty(row.GetComponentsInChildren<Powerup>().Intersect(before));
 	}
 
 	[Fact]
@@ -238,12 +245,14 @@ public class RunTests : GameTest
 	public void J10_ReliveForCoinsComesBackShielded()
 	{
 		GameDatas.totalCoinNum = 2500;
+		GameDatas.totalReliveCounter = 20;
 		StartRun();
 		KnockOut();
 		Assert.Contains("neededCoinsNum: 2000", ShownScreen());
 		Press("relive-coins");
 		Wait(1.5f);
 		Assert.Equal(500, GameDatas.totalCoinNum);
+		Assert.Equal((21, 1), (GameDatas.totalReliveCounter, GameDatas.achievement8));
 		Assert.Equal(GameManager.GameState.Playing, GameManager.CurrentState);
 		Assert.True(Player.superModeStatus);
 		Assert.Equal(3, Lives);
@@ -277,6 +286,7 @@ public class RunTests : GameTest
 	[Fact]
 	public void J11_GameOverBanksCoinsSavesRecords_CountsUp_ThenMenuOrRestart()
 	{
+		GameDatas.totalReliveCounter = 20;
 		StartRun();
 		Coin(new Vector3(0, 5, 3));
 		KnockOut();
@@ -296,6 +306,7 @@ public class RunTests : GameTest
 		Wait(1.5f);
 		Assert.Null(GameScene.Live<GameOverPopup>());
 		Assert.Equal(GameManager.GameState.Playing, GameManager.CurrentState);
+		Assert.Equal((20, 0), (GameDatas.totalReliveCounter, GameDatas.achievement8));
 		KnockOut();
 		Press("relive-cancel");
 		Wait(1);

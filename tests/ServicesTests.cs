@@ -117,6 +117,11 @@ public class ServicesTests : GameTest
 		Assert.Equal(new float[] { -10, -5, 0, 1 }, endY.Select(y => Math.Min(y, 1)).Distinct().OrderBy(y => y));
 		// PlaneCube: back down to the ground once the obstacle in it has left.
 		Assert.Equal(0, plane.position.y);
+		// Laid again from the pool, a platform starts as a new one does: not rising, at the prefab's scale.
+		foreach (var t in platforms) PathologicalGames.PoolManager.Pools["Obstacles"].Despawn(t);
+		var again = platforms.Select(t => Lay("PlatformRaisingPiece", new Vector3(t.position.x, 0, 300)).transform).ToArray();
+		Run(1);
+		Assert.All(again, t => Assert.True(t.position.y <= 0 && t.localScale == Vector3.one));
 		Assert.Empty(EngineHost.Errors);
 	}
 

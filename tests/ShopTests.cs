@@ -189,6 +189,7 @@ public class ShopTests : GameTest
 		Assert.True(shop.boxCrystalsImage.gameObject.activeSelf);
 		Wait(1.2f);
 		Assert.False(shop.boxCrystalsImage.gameObject.activeSelf);
+		Assert.Equal(Vector3.one, shop.boxCrystalsImage.localScale);
 		Assert.Equal("90000", shop.totalCrystalNumText.text);
 		Press("close");
 		Wait(1);
@@ -227,6 +228,8 @@ public class ShopTests : GameTest
 			Press("coins-" + pack);
 			Assert.Equal(coins += amount, GameDatas.totalCoinNum);
 		}
+		Wait(1.2f);
+		Assert.Equal(Vector3.one, popup.boxCrystalsImage.localScale);
 	}
 
 	[Fact]
