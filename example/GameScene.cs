@@ -114,10 +114,31 @@ public class GameScene
 
 	void Button(string name, Action action) { Buttons[name] = action; }
 
+	// The newest open popup that is not closing: only its buttons take taps.
+	static Popup TopPopup()
+	{
+		var objects = EngineHost.Objects;
+		for (int i = objects.Count - 1; i >= 0; i--)
+		{
+			var p = objects[i].GetComponent<Popup>();
+			if (p != null && objects[i].activeInHierarchy && !p.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Close")) return p;
+		}
+		return null;
+	}
+
+	// A component of the top popup, unless a panel over it is faded out (its CanvasGroup blocks no raycasts: a shop tab not shown).
+	static T OnTop<T>() where T : Component
+	{
+		var c = TopPopup()?.GetComponentsInChildren<T>().FirstOrDefault();
+		return c != null && Tappable(c.transform) ? c : null;
+	}
+
+	static bool Tappable(Transform t) { return t == null || ((t.GetComponent<CanvasGroup>() == null || t.GetComponent<CanvasGroup>().blocksRaycasts) && Tappable(t.parent)); }
+
 	void Popup<T>(string prefix, params (string name, Action<T> act)[] buttons) where T : Component
 	{
 		foreach (var b in buttons)
-			Button(prefix + b.name, () => { var p = Live<T>(); if (p == null) Console.WriteLine("(no such popup open)"); else b.act(p); });
+			Button(prefix + b.name, () => { var p = OnTop<T>(); if (p == null) Console.WriteLine("(not shown)"); else b.act(p); });
 	}
 
 	static void Hide(Component owner, params string[] children)
@@ -133,7 +154,7 @@ public class GameScene
 		foreach (var pressed in group)
 			Button(pressed.name, () =>
 			{
-				var owner = Live<T>();
+				var owner = OnTop<T>();
 				if (owner == null || pressed.toggle(owner).isOn) return;
 				foreach (var other in group)
 				{
@@ -176,10 +197,6 @@ public class GameScene
 		// Screens on the canvas.
 		MainMenu = Obj("MainMenu", ui, false, true);
 		var menuCommander = Add<MenuCommander>(MainMenu);
-		Intro = Obj("Intro", ui, false, true);
-		var cg1 = Ui<Image>("cg1", Intro.transform);
-		var cg2 = Ui<Image>("cg2", Intro.transform, false);
-		var cg3 = Ui<Image>("cg3", Intro.transform, false);
 		var hudObj = Obj("HUD", ui, false, true);
 		Hud = Add<HUD>(hudObj);
 		Set(Hud, "uiCamera", cam.GetComponent<Camera>());
@@ -189,6 +206,13 @@ public class GameScene
 		Set(Hud, "manyCreditImagePrefab", Prefab("ManyCoinsImage", true));
 		Set(Hud, "lifeImagePrefab", Prefab("LifeImage", true));
 		Set(Hud, "addCreditTextPrefab", Prefab("AddCoinText", true, typeof(Text)));
+		var startPanel = Ui<CanvasGroup>("startPowerupButtons", hudObj.transform);
+		Set(Hud, "startPowerupButtons", startPanel);
+		foreach (var kind in new[] { "superMode", "invisibleMode", "doubleCreditMode", "magnetMode" })
+		{
+			Set(Hud, kind + "NumText", Ui<Text>(kind + "NumText", startPanel.transform));
+			Set(Hud, kind + "ButtonImage", Ui<Image>(kind + "ButtonImage", startPanel.transform));
+		}
 		Fill(Hud);
 		Hide(Hud, "superModeIcon", "invisibleModeIcon", "magnetModeIcon", "doubleCreditModeIcon", "LeftButton", "RightButton", "startPowerupButtons", "creditTextTemplete");
 		var infoPopup = Ui<RectTransform>("InfoPopup", ui);
@@ -197,6 +221,10 @@ public class GameScene
 		var frozen = Ui<Image>("FrozenScreen", ui);
 		frozen.color = new Color(1, 1, 1, 0);
 		var fade = Ui<CanvasGroup>("FadeScreen", ui);
+		Intro = Obj("Intro", ui, false, true);
+		var cg1 = Ui<Image>("cg1", Intro.transform);
+		var cg2 = Ui<Image>("cg2", Intro.transform, false);
+		var cg3 = Ui<Image>("cg3", Intro.transform, false);
 		PausePanel = Obj("PausePanel", ui, false, true);
 		var pauseCommander = Add<MenuCommander>(PausePanel);
 
@@ -240,6 +268,8 @@ public class GameScene
 			chars.infoText = Ui<Text>("infoText", chars.transform);
 			chars.nameTextLoc = chars.nameText.gameObject.AddComponent<I2.Loc.Localize>();
 			chars.infotextLoc = chars.infoText.gameObject.AddComponent<I2.Loc.Localize>();
+			chars.priceInfoObj = Obj("priceInfoObj", chars.transform, true, true);
+			chars.priceInfoText = Ui<Text>("priceInfoText", chars.priceInfoObj.transform);
 			Fill(chars);
 			var items = sm.itemsPanel.gameObject.AddComponent<ItemsPanelController>();
 			items.buyCreditPrefab = buyCredit;
@@ -305,16 +335,15 @@ public class GameScene
 		foreach (var npc in new[] { Pickup<SnowmanNPCPowerup>("Snowman", npcLayer, 10), Pickup<HPNPCPowerUp>("HPNPC", npcLayer, 5),
 			Pickup<InvisibleNPCPowerUp>("InvisibleNPC", npcLayer, 5), Pickup<ShieldNPCPowerUp>("ShieldNPC", npcLayer, 5) })
 			pieces.Add(npc);
+		// Parts inside a piece are on the ChildObstacle layer; the slide's walls are the piece's own colliders.
 		Piece("SlidePiece", Vector3.zero, go =>
 		{
-			var slider = Box("Slider", go.transform, Vector3.zero, tall, obstacle);
-			var slide = Add<Slide>(slider);
+			var slide = Add<Slide>(Box("Slider", go.transform, Vector3.zero, tall, childObstacle));
 			slide.slideSpeed = 6; slide.pingPongMode = true;
-			Box("LeftWall", go.transform, new Vector3(-8, 0, 0), tall, obstacle);
-			Box("RightWall", go.transform, new Vector3(8, 0, 0), tall, obstacle);
+			foreach (float x in new[] { -8f, 8f }) { var wall = Add<BoxCollider>(go); wall.center = new Vector3(x, 0, 0); wall.size = tall; }
 		});
 		Piece("SlideJumpPiece", tall, go => { var j = Add<SlideJump>(go); j.slideSpeed = 4; j.jumpSpeed = 8; j.gravity = 20; j.slideWaitTime = 0.5f; j.endPos = new Vector3(6, 0, 0); j.pingPongMode = true; });
-		Piece("SlideMotionPiece", Vector3.zero, go => Add<SlideMotion>(Box("Plank", go.transform, Vector3.zero, tall, obstacle)).offset = Vector3.right * 6);
+		Piece("SlideMotionPiece", Vector3.zero, go => Add<SlideMotion>(Box("Plank", go.transform, Vector3.zero, tall, childObstacle)).offset = Vector3.right * 6);
 		Piece("RotateSlidePiece", tall, go => { var r = Add<RotateSlide>(go); r.motionType = MotionType.PingPong; r.rotationAxis = Vector3.forward; r.slideAxis = Vector3.right; r.radius = 1; r.rotateSpeed = 90; r.peroidTimeLength = 2; });
 		Piece("SelfRotatePiece", tall, go => { var r = Add<SelfRotate>(go); r.rotateAxis = Vector3.up; r.speed = 90; });
 		Piece("PullDownRotationPiece", tall, go => Add<PullDownRotation>(go).offset = Vector3.forward * 60);
@@ -358,22 +387,24 @@ public class GameScene
 
 		// Buttons: each calls what the scene's button calls, and shows or hides what the button shows or hides.
 		Button("skip", () => { if (Intro.activeSelf) Manager.CGSkipButtonPressed(); });
-		Button("start", () => { if (!MainMenu.activeSelf) return; MainMenu.SetActive(false); Hud.gameObject.SetActive(true); Manager.OnStartGamePressed(); });
-		Button("achievements", menuCommander.ShowAchievement);
-		Button("rank", menuCommander.ShowRank);
-		Button("coins", menuCommander.ShowBuyCreditPopup);
-		Button("punch", menuCommander.PlayPunchSound);
+		// A screen's buttons take taps only while it shows and no popup is open over it.
+		Action Uncovered(GameObject screen, Action pressed) => () => { if (screen.activeSelf && TopPopup() == null) pressed(); else Console.WriteLine("(not shown)"); };
+		Button("start", Uncovered(MainMenu, () => { MainMenu.SetActive(false); Hud.gameObject.SetActive(true); Manager.OnStartGamePressed(); }));
+		Button("achievements", Uncovered(MainMenu, menuCommander.ShowAchievement));
+		Button("rank", Uncovered(MainMenu, menuCommander.ShowRank));
+		Button("coins", Uncovered(MainMenu, menuCommander.ShowBuyCreditPopup));
+		Button("punch", Uncovered(MainMenu, menuCommander.PlayPunchSound));
 		var shopOpener = Add<PopupOpener>(Obj("ShopButton", MainMenu.transform, true, true));
 		shopOpener.popupPrefab = shop;
 		var settingsOpener = Add<PopupOpener>(Obj("SettingsButton", MainMenu.transform, true, true));
 		settingsOpener.popupPrefab = settings;
 		var pauseSettingsOpener = Add<PopupOpener>(Obj("SettingsButton", PausePanel.transform, true, true));
 		pauseSettingsOpener.popupPrefab = settings;
-		Button("shop", shopOpener.OpenPopup);
-		Button("settings", () => (PausePanel.activeSelf ? pauseSettingsOpener : settingsOpener).OpenPopup());
+		Button("shop", Uncovered(MainMenu, shopOpener.OpenPopup));
+		Button("settings", () => (PausePanel.activeSelf ? Uncovered(PausePanel, pauseSettingsOpener.OpenPopup) : Uncovered(MainMenu, settingsOpener.OpenPopup))());
 		Button("pause", () => { if (GameManager.CurrentState == GameManager.GameState.Playing) PausePanel.SetActive(true); Manager.PauseGame(); });
-		Button("resume", () => { if (PausePanel.activeSelf) { PausePanel.SetActive(false); pauseCommander.ResumeGame(); } });
-		Button("quit", () => { if (PausePanel.activeSelf) { PausePanel.SetActive(false); pauseCommander.PauseToMainMenu(); } });
+		Button("resume", Uncovered(PausePanel, () => { PausePanel.SetActive(false); pauseCommander.ResumeGame(); }));
+		Button("quit", Uncovered(PausePanel, () => { PausePanel.SetActive(false); pauseCommander.PauseToMainMenu(); }));
 		// The start power-up buttons take a tap only while their panel shows and the button is not dimmed.
 		Action StartPowerUp(string image, Action pressed) => () =>
 		{
@@ -387,17 +418,16 @@ public class GameScene
 		Button("dash", () => { if (Hud.GetDashButtonStatus()) Player.EnterSuperModeButtonPressed(); });
 		Button("dashing", Player.EnterDashingMode);
 		Button("multiplier", () => new CreditMultiplier().Apply());
-		Button("clear-inventory", Manager.ClearInventory);
-		Button("relive-now", Manager.OnReliveGamePressed);
 		Button("sky", GameManager.SetRandomColor);
 		Button("gamecenter", GameManager.IOSSubmitScore);
-		Button("close", () => { var p = Live<Popup>(); if (p != null) p.Close(); });
-		Popup<queryRelivePopup>("relive-", ("coins", q => q.OnReliveWithCreditPressed()), ("ad", q => { if (q.rewardAdsButton.activeSelf) q.OnReliveWithAdsPressed(); }),
+		Button("close", () => TopPopup()?.Close());
+		Popup<queryRelivePopup>("relive-", ("now", q => Manager.OnReliveGamePressed()), ("coins", q => q.OnReliveWithCreditPressed()), ("ad", q => { if (q.rewardAdsButton.activeSelf) q.OnReliveWithAdsPressed(); }),
 			("cancel", q => { Close(q); q.OnCancelPressed(); }));
 		Popup<GameOverPopup>("gameover-", ("menu", g => { Close(g); menuCommander.ShowMainMenu(); }),
 			("restart", g => { Close(g); menuCommander.RestartGame(); }));
 		Popup<CreditShopPopup>("coins-", ("stack", c => c.StackCrystalsBuyPressed()), ("sack", c => c.SackCrystalsBuyPressed()), ("box", c => c.BoxCrystalsBuyPressed()));
-		Popup<ShopMenuPopup>("shop-", ("stack", c => c.StackCrystalsBuyPressed()), ("sack", c => c.SackCrystalsBuyPressed()), ("box", c => c.BoxCrystalsBuyPressed()));
+		Action<ShopMenuPopup> CoinsTab(Action<ShopMenuPopup> buy) => c => { if (Tappable(c.crystalsPanel.transform)) buy(c); };
+		Popup<ShopMenuPopup>("shop-", ("stack", CoinsTab(c => c.StackCrystalsBuyPressed())), ("sack", CoinsTab(c => c.SackCrystalsBuyPressed())), ("box", CoinsTab(c => c.BoxCrystalsBuyPressed())));
 		Popup<CharacterScrollController>("character-", ("0", c => c.OnClickCharacter4()), ("1", c => c.OnClickCharacter2()), ("2", c => c.OnClickCharacter1()),
 			("3", c => c.OnClickCharacter3()), ("4", c => c.OnClickCharacter5()), ("buy", c => { if (c.buyButton.activeSelf) c.OnButtonPressed(); }), ("drag", c => c.BegainDrag()), ("release", c => c.EndDrag()));
 		Popup<ItemsPanelController>("item-", ("super", c => c.OnBuySuperMode()), ("invisible", c => c.OnBuyInvisibleMode()),
@@ -406,9 +436,9 @@ public class GameScene
 			("invisible", c => { if (c.invisibleModeButton.activeSelf) c.OnUpgradeInvisibleDuration(); }),
 			("double", c => { if (c.doubleCreditButton.activeSelf) c.OnUpgradeDoubleCreditDuration(); }),
 			("magnet", c => { if (c.magnetButton.activeSelf) c.OnUpgradeMagnetDuration(); }));
-		Popup<MenuCommander>("settings-", ("reset-records", m => m.ResetRecordForTest()),
-			("music", m => { var s = Live<SettingMenu>().musicSlider; s.value = 1 - s.value; m.SetMusicStatus(s); }),
-			("sound", m => { var s = Live<SettingMenu>().SoundFXSlider; s.value = 1 - s.value; m.SetSoundFXStatus(s); }));
+		Popup<SettingMenu>("settings-", ("reset-records", s => Commander(s).ResetRecordForTest()),
+			("music", s => { s.musicSlider.value = 1 - s.musicSlider.value; Commander(s).SetMusicStatus(s.musicSlider); }),
+			("sound", s => { s.SoundFXSlider.value = 1 - s.SoundFXSlider.value; Commander(s).SetSoundFXStatus(s.SoundFXSlider); }));
 		ToggleGroup<ShopMenuPopup>(("tab-characters", s => s.characterPanel.GetComponent<Toggle>(), (s, on) => s.CharacterButtonPressed(on)),
 			("tab-items", s => s.itemsPanel.GetComponent<Toggle>(), (s, on) => s.ItemsButtonPressed(on)),
 			("tab-upgrades", s => s.upgradePanel.GetComponent<Toggle>(), (s, on) => s.UpgradeButtonPressed(on)),

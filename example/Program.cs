@@ -57,7 +57,8 @@ public static class Program
 		Run(scene, 1);
 	}
 
-	// The screen as text: the game state, the active screens and popups, and every active UI text with its content.
+	// The screen as text: the game state, the active screens and popups, and what shows on them: every active UI text with
+	// its content, toggles that are on, sliders' values, and the pictures and buttons listed below.
 	public static string Screen(GameScene scene)
 	{
 		var sb = new System.Text.StringBuilder();
@@ -68,11 +69,17 @@ public static class Program
 		sb.AppendLine("screens: " + string.Join(", ", screens));
 		foreach (var go in EngineHost.Objects.ToList())
 		{
-			var text = go.GetComponent<Text>();
-			if (text != null && go.activeInHierarchy && !string.IsNullOrEmpty(text.text) && Visible(go.transform)) sb.AppendLine("  " + Path(go.transform) + ": " + text.text);
+			Text text = go.GetComponent<Text>(); Toggle toggle = go.GetComponent<Toggle>(); Slider slider = go.GetComponent<Slider>();
+			string shown = text != null ? text.text : toggle != null ? (toggle.isOn ? "on" : null) : slider != null ? slider.value.ToString(CultureInfo.InvariantCulture)
+				: Pictures.Contains(go.name) ? "shown" : null;
+			if (go.activeInHierarchy && !string.IsNullOrEmpty(shown) && Visible(go.transform)) sb.AppendLine("  " + Path(go.transform) + ": " + shown);
 		}
 		return sb.ToString();
 	}
+
+	// Besides texts, toggles that are on and sliders: the pictures and buttons where a job's result shows.
+	static readonly string[] Pictures = { "cg1", "cg2", "cg3", "superModeIcon", "invisibleModeIcon", "magnetModeIcon", "doubleCreditModeIcon",
+		"startPowerupButtons", "dashButton", "rewardAdsButton" };
 
 	static System.Collections.Generic.IEnumerable<Transform> Children(Transform t) { for (int i = 0; i < t.childCount; i++) yield return t.GetChild(i); }
 

@@ -62,7 +62,7 @@ public class RunTests : GameTest
 		Assert.True(Scene.Hud.gameObject.activeSelf);
 		Assert.False(Scene.MainMenu.activeSelf);
 		Assert.True(Get<CanvasGroup>(Scene.Hud, "startPowerupButtons").gameObject.activeSelf);
-		Assert.Contains("HUD/superModeNumText: 1", ShownScreen());
+		Assert.Contains("HUD/startPowerupButtons/superModeNumText: 1", ShownScreen());
 		Press("super");
 		Assert.Equal(0, GameDatas.shopSuperModeNum);
 		Assert.False(Player.superModeStatus);

@@ -117,7 +117,7 @@ namespace UnityEngine
         internal static void HostReset() => contacts.Clear();
 
         // Once a frame: OnCollisionEnter/Exit to the scripts of both colliders' objects when their boxes begin/stop
-        // overlapping. A collider never touches its own object, its parents or its children.
+        // overlapping. Two colliders of one object never touch.
         internal static void StepContacts()
         {
             var live = new List<(Collider c, Vector3 min, Vector3 max)>(Boxes(~0));
@@ -127,7 +127,7 @@ namespace UnityEngine
                 {
                     var (a, amin, amax) = live[i]; var (b, bmin, bmax) = live[j];
                     if (amin.x <= bmax.x && bmin.x <= amax.x && amin.y <= bmax.y && bmin.y <= amax.y && amin.z <= bmax.z && bmin.z <= amax.z
-                        && !a.transform.IsChildOf(b.transform) && !b.transform.IsChildOf(a.transform)) now.Add((a, b));
+                        && a.gameObject != b.gameObject) now.Add((a, b));
                 }
             foreach (var p in now) if (!contacts.Contains(p)) Tell(p, "OnCollisionEnter");
             foreach (var p in contacts) if (!now.Contains(p) && p.Item1.Live && p.Item2.Live) Tell(p, "OnCollisionExit");
