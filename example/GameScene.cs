@@ -408,8 +408,7 @@ public class GameScene
 		// The start power-up buttons take a tap only while their panel shows and the button is not dimmed.
 		Action StartPowerUp(string image, Action pressed) => () =>
 		{
-			var panel = (CanvasGroup)typeof(HUD).GetField("startPowerupButtons", All).GetValue(Hud);
-			if (panel.gameObject.activeSelf && ((Image)typeof(HUD).GetField(image, All).GetValue(Hud)).raycastTarget) pressed();
+			if (startPanel.gameObject.activeSelf && startPanel.transform.Find(image).GetComponent<Image>().raycastTarget) pressed();
 		};
 		Button("super", StartPowerUp("superModeButtonImage", Hud.SuperModeButtonPressed));
 		Button("invisible", StartPowerUp("invisibleModeButtonImage", Hud.InvisibleModeButtonPressed));
