@@ -177,6 +177,10 @@ public class PlayerControl : MonoBehaviour {
 
         GameManager.instance.HudScreen.SetInitialLivesBarLength(MaxLifeNum);
         GameManager.instance.HudScreen.SetDashButtonStatus(false);
+        GameManager.instance.HudScreen.SetSuperModeIconStatus(false);
+        GameManager.instance.HudScreen.SetInvisibleModeIconStatus(false);
+        GameManager.instance.HudScreen.SetDoubleCreditModeIconStatus(false);
+        GameManager.instance.HudScreen.SetMagnetModeIconStatus(false);
 
         crashSnowManCounter = 0;
 

@@ -222,7 +222,10 @@ public class RunTests : GameTest
 	[Fact]
 	public void J9_PauseStopsTheRun_ResumeGoesOn_QuitBanksCoinsAndRecords()
 	{
-		StartRun();
+		GameDatas.shopSuperModeNum = 1;
+		StartRun(0.2f);
+		Press("super");
+		Wait(4.3f);
 		Coin(new Vector3(0, 5, 3));
 		Press("pause");
 		Assert.Equal(GameManager.GameState.Paused, GameManager.CurrentState);
@@ -239,6 +242,9 @@ public class RunTests : GameTest
 		Assert.Equal(1, GameDatas.totalCoinNum);
 		Assert.True(GameDatas.recordDistance > distance);
 		Assert.Equal(1f, Time.timeScale);
+		Press("start");
+		Wait(0.2f);
+		Assert.DoesNotContain("superModeIcon: shown", ShownScreen());
 	}
 
 	[Fact]
