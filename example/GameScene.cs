@@ -155,6 +155,7 @@ public class GameScene
 			Button(pressed.name, () =>
 			{
 				var owner = OnTop<T>();
+				if (owner == null) Console.WriteLine("(not shown)");
 				if (owner == null || pressed.toggle(owner).isOn) return;
 				foreach (var other in group)
 				{
@@ -386,7 +387,7 @@ public class GameScene
 		Set(Manager, "levelManager", Level);
 
 		// Buttons: each calls what the scene's button calls, and shows or hides what the button shows or hides.
-		Button("skip", () => { if (Intro.activeSelf) Manager.CGSkipButtonPressed(); });
+		Button("skip", () => { if (Intro.activeSelf) Manager.CGSkipButtonPressed(); else Console.WriteLine("(not shown)"); });
 		// A screen's buttons take taps only while it shows and no popup is open over it.
 		Action Uncovered(GameObject screen, Action pressed) => () => { if (screen.activeSelf && TopPopup() == null) pressed(); else Console.WriteLine("(not shown)"); };
 		Button("start", Uncovered(MainMenu, () => { MainMenu.SetActive(false); Hud.gameObject.SetActive(true); Manager.OnStartGamePressed(); }));
@@ -420,12 +421,12 @@ public class GameScene
 		Button("sky", GameManager.SetRandomColor);
 		Button("gamecenter", GameManager.IOSSubmitScore);
 		Button("close", () => TopPopup()?.Close());
-		Popup<queryRelivePopup>("relive-", ("now", q => Manager.OnReliveGamePressed()), ("coins", q => q.OnReliveWithCreditPressed()), ("ad", q => { if (q.rewardAdsButton.activeSelf) q.OnReliveWithAdsPressed(); }),
+		Popup<queryRelivePopup>("relive-", ("now", q => { Close(q); Manager.OnReliveGamePressed(); }), ("coins", q => q.OnReliveWithCreditPressed()), ("ad", q => { if (q.rewardAdsButton.activeSelf) q.OnReliveWithAdsPressed(); }),
 			("cancel", q => { Close(q); q.OnCancelPressed(); }));
 		Popup<GameOverPopup>("gameover-", ("menu", g => { Close(g); menuCommander.ShowMainMenu(); }),
 			("restart", g => { Close(g); menuCommander.RestartGame(); }));
 		Popup<CreditShopPopup>("coins-", ("stack", c => c.StackCrystalsBuyPressed()), ("sack", c => c.SackCrystalsBuyPressed()), ("box", c => c.BoxCrystalsBuyPressed()));
-		Action<ShopMenuPopup> CoinsTab(Action<ShopMenuPopup> buy) => c => { if (Tappable(c.crystalsPanel.transform)) buy(c); };
+		Action<ShopMenuPopup> CoinsTab(Action<ShopMenuPopup> buy) => c => { if (Tappable(c.crystalsPanel.transform)) buy(c); else Console.WriteLine("(not shown)"); };
 		Popup<ShopMenuPopup>("shop-", ("stack", CoinsTab(c => c.StackCrystalsBuyPressed())), ("sack", CoinsTab(c => c.SackCrystalsBuyPressed())), ("box", CoinsTab(c => c.BoxCrystalsBuyPressed())));
 		Popup<CharacterScrollController>("character-", ("0", c => c.OnClickCharacter4()), ("1", c => c.OnClickCharacter2()), ("2", c => c.OnClickCharacter1()),
 			("3", c => c.OnClickCharacter3()), ("4", c => c.OnClickCharacter5()), ("buy", c => { if (c.buyButton.activeSelf) c.OnButtonPressed(); }), ("drag", c => c.BegainDrag()), ("release", c => c.EndDrag()));

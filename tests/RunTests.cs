@@ -263,6 +263,12 @@ public class RunTests : GameTest
 		Assert.True(Player.superModeStatus);
 		Assert.Equal(3, Lives);
 		Assert.Null(GameScene.Live<queryRelivePopup>());
+		Wait(11);
+		KnockOut();
+		Press("relive-now");
+		Wait(1.5f);
+		Assert.Null(GameScene.Live<queryRelivePopup>());
+		Assert.Equal(GameManager.GameState.Playing, GameManager.CurrentState);
 	}
 
 	[Fact]
