@@ -148,23 +148,20 @@ public class GameScene
 
 	static void Close(Component c) { c.GetComponent<Popup>().Close(); }
 
-	// A group of toggles: pressing one turns it on and the others off, each one that changes calls its handler.
+	// A group of toggles on a popup: pressing one turns it on and the others off, each one that changes calls its handler.
 	void ToggleGroup<T>(params (string name, Func<T, Toggle> toggle, Action<T, bool> changed)[] group) where T : Component
 	{
-		foreach (var pressed in group)
-			Button(pressed.name, () =>
+		Popup<T>("", group.Select(pressed => (pressed.name, (Action<T>)(owner =>
+		{
+			if (pressed.toggle(owner).isOn) return;
+			foreach (var other in group)
 			{
-				var owner = OnTop<T>();
-				if (owner == null) Console.WriteLine("(not shown)");
-				if (owner == null || pressed.toggle(owner).isOn) return;
-				foreach (var other in group)
-				{
-					bool on = other.name == pressed.name;
-					if (other.toggle(owner).isOn == on) continue;
-					other.toggle(owner).isOn = on;
-					other.changed?.Invoke(owner, on);
-				}
-			});
+				bool on = other.name == pressed.name;
+				if (other.toggle(owner).isOn == on) continue;
+				other.toggle(owner).isOn = on;
+				other.changed?.Invoke(owner, on);
+			}
+		}))).ToArray());
 	}
 
 	GameObject PopupPrefab(string name, Action<GameObject> build)
