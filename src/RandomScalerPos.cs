@@ -58,6 +58,7 @@ public class RandomScalerPos : MonoBehaviour
     void OnSpawned()
 	{
         timeUsed = 0;
+        distanceTriggered = false;
 
 		Vector3 newScale = new Vector3(1f, 1f, 1f);
 

@@ -31,6 +31,12 @@ public class RotateSlide : MonoBehaviour
 		timeUsed = 0;
 	}
 
+	private void OnSpawned ()
+	{
+		// A respawn from the pool starts the motion over.
+		timeUsed = 0;
+	}
+
 	private void Update ()
 	{
         // With no trigger it always runs. Otherwise it runs only once z is at or below

@@ -28,6 +28,12 @@ public class SelfRotate : MonoBehaviour
 		    trans.localEulerAngles = rotateAxis * Random.value * 360;
         }
     }
+
+	void OnSpawned ()
+	{
+		// A respawn from the pool may turn once more.
+		timeUsed = 0;
+	}
 	
 	// Update is called once per frame
 	void Update ()

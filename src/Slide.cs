@@ -16,12 +16,20 @@ public class Slide : MonoBehaviour
 
 	private Transform trans;
 	private float timeDelayed;
+	private float originalDelayTime;
 
 	private int layerIndex; //记录我们的Obstacle在第几层
+
+	private void Awake ()
+	{
+		// Captured once, so every respawn draws its delay from the prefab's.
+		originalDelayTime = delayTime;
+	}
 
 	private void OnSpawned ()
 	{
 		trans = transform;
+		timeDelayed = 0;
 
 		// Collisions are matched by layer number, not by mask.
 		layerIndex = LayerMask.NameToLayer("Obstacle");
@@ -32,8 +40,8 @@ public class Slide : MonoBehaviour
 		}
 
 		if (needDelay) {
-			// Multiplies the stored delayTime by a random factor from 0 to 1.
-			delayTime *= Random.value;
+			// The prefab's delayTime times a random factor from 0 to 1.
+			delayTime = originalDelayTime * Random.value;
 		}
 	}
 	

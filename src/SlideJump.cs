@@ -28,6 +28,7 @@ public class SlideJump : MonoBehaviour
 	private void OnSpawned ()
 	{
 		trans = transform;
+		timeUsed = 0;
 
 		// Landing height, taken from the world position at spawn.
 		startYPos = trans.position.y;

@@ -53,6 +53,7 @@ public class SlideMotion : MonoBehaviour
         this.timeUsed = 0;
 		
 		startSig = false;
+		donotMove = false;
 		
 		if (needRestoreOriginalPos) {
 			transform.localPosition = originalLocalPos;

@@ -126,6 +126,67 @@ public class ServicesTests : GameTest
 	}
 
 	[Fact]
+	public void LevelPieces_LaidAgainFromThePool_StartOverAsNewOnesDo()
+	{
+		Load();
+		Transform Again(string name, Transform piece, float z = 150)
+		{
+			PathologicalGames.PoolManager.Pools["Obstacles"].Despawn(piece);
+			var again = Lay(name, new Vector3(piece.position.x, 0, z)).transform;
+			Assert.Same(piece, again);
+			return again;
+		}
+		// Slide: each spawn draws its delay afresh from the prefab's and times it from the spawn.
+		var prefabSlide = Scene.Level.piecePrefabs.First(p => p.name == "SlidePiece").GetComponentsInChildren<Slide>()[0];
+		prefabSlide.needDelay = true;
+		prefabSlide.delayTime = 1e6f;
+		var slidePiece = Lay("SlidePiece", new Vector3(100, 0, 150)).transform;
+		var slide = slidePiece.GetComponentsInChildren<Slide>()[0];
+		for (int i = 0; i < 30; i++) slidePiece = Again("SlidePiece", slidePiece);
+		Run(30);
+		Assert.Equal(0, slide.transform.localPosition.x);
+		slide.needDelay = false;
+		slide.delayTime = 1;
+		Run(30);
+		Again("SlidePiece", slidePiece);
+		float x = slide.transform.localPosition.x;
+		Assert.NotEqual(0, x);
+		Run(15);
+		Assert.Equal(x, slide.transform.localPosition.x);
+		// SlideMotion: a plank that stayed still on one spawn may move on the next.
+		var plankPiece = Lay("SlideMotionPiece", new Vector3(140, 0, 150)).transform;
+		var plank = plankPiece.GetComponentsInChildren<SlideMotion>()[0];
+		plank.motionPossibility = 0;
+		Again("SlideMotionPiece", plankPiece);
+		plank.motionPossibility = 1;
+		Again("SlideMotionPiece", plankPiece);
+		Run(1);
+		Assert.Equal(0, plank.transform.localPosition.y);
+		// RandomScalerPos: waits for its trigger distance again.
+		var riser = Lay("RandomScalerPosPiece", new Vector3(180, 0, 50)).GetComponent<RandomScalerPos>();
+		riser.needDistanceTrigger = true; riser.triggerDistance = 100; riser.posMotion = true; riser.targetYPos = 5; riser.posMoveDuration = 1;
+		// RotateSlide and SelfRotate: a roll or turn made once is made again; SlideJump laid again while falling jumps afresh.
+		var roller = Lay("RotateSlidePiece", new Vector3(220, 0, 150)).GetComponent<RotateSlide>();
+		roller.motionType = BradaVik.Recycle.MotionType.Repeat;
+		var turner = Lay("SelfRotatePiece", new Vector3(260, 0, 50)).GetComponent<SelfRotate>();
+		turner.rotateOnce = true;
+		turner.rotateDuration = 1;
+		var jumper = Lay("SlideJumpPiece", new Vector3(300, 0, 150)).transform;
+		Run(21);
+		Again("SlideJumpPiece", jumper);
+		Run(6);
+		Assert.True(jumper.position.y > 0);
+		Run(63);
+		Assert.True(riser.transform.position.y > 4);
+		Again("RandomScalerPosPiece", riser.transform);
+		Again("RotateSlidePiece", roller.transform);
+		Again("SelfRotatePiece", turner.transform, 50);
+		Run(15);
+		Assert.Equal(0, riser.transform.position.y);
+		Assert.True(roller.transform.eulerAngles.z > 10 && turner.transform.eulerAngles.y > 10);
+	}
+
+	[Fact]
 	public void J22_TheSavedGameOutlivesTheProgram()
 	{
 		string file = Path.GetTempFileName();
