@@ -2,12 +2,13 @@ using UnityEngine;
 
 public class PlaneCubeController : MonoBehaviour
 {
-	private int obstacleLayer = 1 << LayerMask.NameToLayer("Obstacle");
-	private int obstacleLayer1 = 1 << LayerMask.NameToLayer("ChildObstacle");
+	private int obstacleLayer;
+	private int obstacleLayer1;
 
 	private void Start ()
 	{
-	
+		obstacleLayer = 1 << LayerMask.NameToLayer("Obstacle");
+		obstacleLayer1 = 1 << LayerMask.NameToLayer("ChildObstacle");
 	}
 	
 	private void Update () {
