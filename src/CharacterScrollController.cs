@@ -350,12 +350,14 @@ public class CharacterScrollController : MonoBehaviour {
                priceInfoText.text=GameDatas.characterCreditNums[3]+"";
             }
             break;
-         // No status branch here, so the selected, select and price objects keep whatever the
-         // previous character left.
+         // Not for sale yet: no in-use, select or price status.
          case 4://new
              nameTextLoc.SetTerm("NewHeroName");
              infotextLoc.SetTerm("NewHeroInfo");
              buyButton.SetActive(false);
+             selectedStatusObj.SetActive(false);
+             selectStatusObj.SetActive(false);
+             priceInfoObj.SetActive(false);
             break;
 
       }
