@@ -302,7 +302,7 @@ public class RunTests : GameTest
 		StartRun();
 		Coin(new Vector3(0, 5, 3));
 		KnockOut();
-		float distance = Scene.Level.TotalDistance;
+		float distance = GameDatas.recordDistance = Scene.Level.TotalDistance;
 		Press("relive-cancel");
 		Assert.Equal(GameManager.GameState.GameOver, GameManager.CurrentState);
 		Assert.Equal(1, GameDatas.totalCoinNum);

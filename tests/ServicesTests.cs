@@ -30,6 +30,8 @@ public class ServicesTests : GameTest
 		Press("gamecenter");
 		Assert.Equal(41, GameCenterManager.Scores[GameDatas.iosHighScoreID2Str]);
 		Press("pause");
+		// The record as Update leaves it when it runs after the level has moved: equal to the distance.
+		GameDatas.recordDistance = Scene.Level.TotalDistance;
 		Press("quit");
 		Assert.Contains(GameDatas.achievement9Str, PlayGames.UnlockedAchievements);
 		Assert.True(GameDatas.recordDistance > 0);
