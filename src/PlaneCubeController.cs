@@ -3,12 +3,12 @@ using UnityEngine;
 public class PlaneCubeController : MonoBehaviour
 {
 	private int obstacleLayer;
-	private int obstacleLayer1;
+	private int childObstacleLayer;
 
 	private void Start ()
 	{
 		obstacleLayer = 1 << LayerMask.NameToLayer("Obstacle");
-		obstacleLayer1 = 1 << LayerMask.NameToLayer("ChildObstacle");
+		childObstacleLayer = 1 << LayerMask.NameToLayer("ChildObstacle");
 	}
 	
 	private void Update () {
@@ -20,7 +20,7 @@ public class PlaneCubeController : MonoBehaviour
 		int collisionLayerMask = 1 << collisionInfo.gameObject.layer;
 		// Layers are compared as single-bit masks. Leaving an Obstacle or ChildObstacle object
 		// snaps this cube back to y = 0.
-		if(collisionLayerMask == obstacleLayer || collisionLayerMask == obstacleLayer1){
+		if(collisionLayerMask == obstacleLayer || collisionLayerMask == childObstacleLayer){
 			transform.position = new Vector3(transform.position.x, 0, transform.position.z);
 		}
 	}
