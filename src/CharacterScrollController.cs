@@ -298,7 +298,7 @@ public class CharacterScrollController : MonoBehaviour {
             if(GameDatas.activePlayerID==1){
                selectedStatusObj.SetActive(true);
                selectStatusObj.SetActive(false);
-               priceInfoObj.gameObject.SetActive(false);
+               priceInfoObj.SetActive(false);
             }else if(GameDatas.player1PurchasedStatus!=0){
                selectedStatusObj.SetActive(false);
                selectStatusObj.SetActive(true);
@@ -369,7 +369,7 @@ public class CharacterScrollController : MonoBehaviour {
    /// worldPositionStays false so it keeps its prefab layout on the canvas.
    /// </summary>
    private void ShowBuyCreditPopup(){
-      GameObject buyCredit=Instantiate(buyCreditPrefab) as GameObject;
+      GameObject buyCredit=Instantiate(buyCreditPrefab);
 
       buyCredit.SetActive(true);
 

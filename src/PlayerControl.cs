@@ -325,7 +325,7 @@ public class PlayerControl : MonoBehaviour {
 
         // activePlayerID indexes playerPrefabs directly, so every valid ID needs a prefab at that
         // slot.
-        playerModel = Instantiate(playerPrefabs[GameDatas.activePlayerID]) as GameObject;
+        playerModel = Instantiate(playerPrefabs[GameDatas.activePlayerID]);
 
         playerModel.transform.parent = playerShell;
         playerModel.transform.localPosition = Vector3.zero;

@@ -76,10 +76,9 @@ public class PowerupSpawner : MonoBehaviour {
 				} else {
 					powerUpPrefab = GameDatas.instance.powerUpPrefabs [0];
 				}
-			Vector3 temp = targetPos [i];
 			// Offsets are relative to the spawner and children follow it. The offset field is not
 			// added here.
-			GameObject powerUp = Instantiate (powerUpPrefab, this.transform.position + temp, Quaternion.identity) as GameObject;
+			GameObject powerUp = Instantiate (powerUpPrefab, this.transform.position + targetPos [i], Quaternion.identity);
 			if (powerUp != null) {
 				powerUp.transform.parent = this.transform;
 			}

@@ -114,7 +114,6 @@ public class SlideMotion : MonoBehaviour
                     return;
                 }
 
-                float speedRatio = 1.0f;
                 this.phase = this.timeUsed / this.cycleTime;
                 this.phase = Mathf.Clamp(this.phase, 0, 1);
                 float progress = this.motionCurve.Evaluate(this.phase);

@@ -71,15 +71,15 @@ public class UpgradeController : MonoBehaviour {
 		}
 		// The bar slides left by its own width. For example, with width 200 and level 2 the x is
 		// 200 * (2/4 - 1) = -100, half shown. Level 0 gives -200 and level 4 gives 0.
-		float temp = superModeProgress.rectTransform.rect.width * (   ((float)GameDatas.shopSuperModeLevel)/(float)(levelNum-1) -1f );
-		superModeProgress.rectTransform.anchoredPosition = new Vector2(temp,0f);
+		float barPosX = superModeProgress.rectTransform.rect.width * (   ((float)GameDatas.shopSuperModeLevel)/(levelNum-1) -1f );
+		superModeProgress.rectTransform.anchoredPosition = new Vector2(barPosX,0f);
 
-		temp = invisibleModeProgress.rectTransform.rect.width * (   ((float)GameDatas.shopInvisibleModeLevel)/(float)(levelNum-1) -1f );
-		invisibleModeProgress.rectTransform.anchoredPosition = new Vector2(temp,0f);
-		temp = doubleCreditProgress.rectTransform.rect.width * (   ((float)GameDatas.shopDoubleCreditModeLevel)/(float)(levelNum-1) -1f );
-		doubleCreditProgress.rectTransform.anchoredPosition = new Vector2(temp,0f);
-		temp = magnentProgress.rectTransform.rect.width * (   ((float)GameDatas.shopMagnetModeLevel)/(float)(levelNum-1) -1f );
-		magnentProgress.rectTransform.anchoredPosition = new Vector2(temp,0f);
+		barPosX = invisibleModeProgress.rectTransform.rect.width * (   ((float)GameDatas.shopInvisibleModeLevel)/(levelNum-1) -1f );
+		invisibleModeProgress.rectTransform.anchoredPosition = new Vector2(barPosX,0f);
+		barPosX = doubleCreditProgress.rectTransform.rect.width * (   ((float)GameDatas.shopDoubleCreditModeLevel)/(levelNum-1) -1f );
+		doubleCreditProgress.rectTransform.anchoredPosition = new Vector2(barPosX,0f);
+		barPosX = magnentProgress.rectTransform.rect.width * (   ((float)GameDatas.shopMagnetModeLevel)/(levelNum-1) -1f );
+		magnentProgress.rectTransform.anchoredPosition = new Vector2(barPosX,0f);
 		// Fires once, when the four levels add up to at least 3. Setting achievement6 to 1 stops
 		// it from repeating on later frames.
 		if (GameDatas.achievement6 == 0 && (GameDatas.shopSuperModeLevel +GameDatas.shopInvisibleModeLevel+GameDatas.shopDoubleCreditModeLevel+GameDatas.shopMagnetModeLevel) > 2) {
@@ -139,7 +139,7 @@ public class UpgradeController : MonoBehaviour {
 	{
 		// Passing false to SetParent keeps the prefab's local layout instead of its world position
 		// under the canvas.
-		GameObject buyCreditPopup = Instantiate(buyCreditPrefab) as GameObject;
+		GameObject buyCreditPopup = Instantiate(buyCreditPrefab);
 		buyCreditPopup.SetActive(true);
 		buyCreditPopup.transform.SetParent(GameManager.instance.mainCanvas.transform,false);
 		Popup popup = buyCreditPopup.GetComponent<Popup>();

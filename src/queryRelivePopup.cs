@@ -74,7 +74,7 @@ public class queryRelivePopup : MonoBehaviour {
 	}
 	private void ShowBuyCreditPopup ()
 	{
-		GameObject buyCreditPopup = Instantiate(buyCreditPrefab) as GameObject;
+		GameObject buyCreditPopup = Instantiate(buyCreditPrefab);
 		buyCreditPopup.SetActive(true);
 		buyCreditPopup.transform.SetParent(GameManager.instance.mainCanvas.transform,false);
 		Popup popup = buyCreditPopup.GetComponent<Popup>();
