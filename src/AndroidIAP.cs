@@ -10,7 +10,7 @@ public static class AndroidIAP
 
 	public static void init ()
 	{
-		AndroidInAppPurchaseManager store = SA_Singleton<AndroidInAppPurchaseManager>.Instance;
+		AndroidInAppPurchaseManager store = AndroidInAppPurchaseManager.Instance;
 		store.AddProduct(stackCoinsID);
 		store.AddProduct(sackCoinsID);
 		store.AddProduct(boxCoinsID);
@@ -28,11 +28,11 @@ public static class AndroidIAP
 
 	public static void purchase (string sku)
 	{
-		SA_Singleton<AndroidInAppPurchaseManager>.Instance.Purchase(sku);
+		AndroidInAppPurchaseManager.Instance.Purchase(sku);
 	}
 
 	public static void consume (string sku)
 	{
-		SA_Singleton<AndroidInAppPurchaseManager>.Instance.Consume(sku);
+		AndroidInAppPurchaseManager.Instance.Consume(sku);
 	}
 }

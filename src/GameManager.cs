@@ -271,7 +271,7 @@ public class GameManager : MonoBehaviour
         {
             GameDatas.achievement8 = 1;
             ShowInfo("Middle Reviver achieved", true);
-            SA_Singleton<GooglePlayManager>.Instance.UnlockAchievement(GameDatas.achievement8Str);
+            GooglePlayManager.Instance.UnlockAchievement(GameDatas.achievement8Str);
         }
 
         if (GameDatas.recordDistance == 0)
@@ -398,14 +398,14 @@ public class GameManager : MonoBehaviour
         {
             GameDatas.achievement2 = 1;
             ShowInfo("NewBie Coin Collector achieved", true);
-            SA_Singleton<GooglePlayManager>.Instance.UnlockAchievement(GameDatas.achievement2Str);
+            GooglePlayManager.Instance.UnlockAchievement(GameDatas.achievement2Str);
         }
 
         if (GameDatas.achievement5 == 0 && currentCreditCounter > 400)
         {
             GameDatas.achievement5 = 1;
             ShowInfo("Beginner Collector achieved", true);
-            SA_Singleton<GooglePlayManager>.Instance.UnlockAchievement(GameDatas.achievement5Str);
+            GooglePlayManager.Instance.UnlockAchievement(GameDatas.achievement5Str);
         }
 	}
 
@@ -466,7 +466,7 @@ public class GameManager : MonoBehaviour
 		{
             GameDatas.achievement9 = 1;
             ShowInfo("Middle Coin Keeper achieved", true);
-            SA_Singleton<GooglePlayManager>.Instance.UnlockAchievement(GameDatas.achievement9Str);
+            GooglePlayManager.Instance.UnlockAchievement(GameDatas.achievement9Str);
         }
 
 		PowerupManager.CancelAllPowerups ();
@@ -493,7 +493,7 @@ public class GameManager : MonoBehaviour
 		{
             GameDatas.achievement9 = 1;
             ShowInfo("Middle Coin Keeper achieved", true);
-            SA_Singleton<GooglePlayManager>.Instance.UnlockAchievement(GameDatas.achievement9Str);
+            GooglePlayManager.Instance.UnlockAchievement(GameDatas.achievement9Str);
         }
 
 		PowerupManager.CancelAllPowerups ();
@@ -768,29 +768,29 @@ public class GameManager : MonoBehaviour
 
     public static void UpdateAndroidStoreData()
     {
-        if (SA_Singleton<AndroidInAppPurchaseManager>.instance.Inventory.IsProductPurchased("speeddasher.stackcoins"))
+        if (AndroidInAppPurchaseManager.instance.Inventory.IsProductPurchased("speeddasher.stackcoins"))
         {
             AndroidIAP.consume("speeddasher.stackcoins");
         }
 
-        if (SA_Singleton<AndroidInAppPurchaseManager>.instance.Inventory.IsProductPurchased("speeddasher.sackcoins"))
+        if (AndroidInAppPurchaseManager.instance.Inventory.IsProductPurchased("speeddasher.sackcoins"))
         {
             AndroidIAP.consume("speeddasher.sackcoins");
         }
 
-        if (SA_Singleton<AndroidInAppPurchaseManager>.instance.Inventory.IsProductPurchased("speeddasher.boxcoins"))
+        if (AndroidInAppPurchaseManager.instance.Inventory.IsProductPurchased("speeddasher.boxcoins"))
         {
             AndroidIAP.consume("speeddasher.boxcoins");
         }
 
-        GameDatas.stackCoinPrice = SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.GetProductDetails("speeddasher.stackcoins").PriceCurrencyCode +
-        " " + SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.GetProductDetails("speeddasher.stackcoins").Price.ToString("f2");
+        GameDatas.stackCoinPrice = AndroidInAppPurchaseManager.instance.inventory.GetProductDetails("speeddasher.stackcoins").PriceCurrencyCode +
+        " " + AndroidInAppPurchaseManager.instance.inventory.GetProductDetails("speeddasher.stackcoins").Price.ToString("f2");
 
-        GameDatas.sackCoinPrice = SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.GetProductDetails("speeddasher.sackcoins").PriceCurrencyCode +
-        " " + SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.GetProductDetails("speeddasher.sackcoins").Price.ToString("f2");
+        GameDatas.sackCoinPrice = AndroidInAppPurchaseManager.instance.inventory.GetProductDetails("speeddasher.sackcoins").PriceCurrencyCode +
+        " " + AndroidInAppPurchaseManager.instance.inventory.GetProductDetails("speeddasher.sackcoins").Price.ToString("f2");
 
-        GameDatas.boxCoinPrice = SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.GetProductDetails("speeddasher.boxcoins").PriceCurrencyCode +
-        " " + SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.GetProductDetails("speeddasher.boxcoins").Price.ToString("f2");
+        GameDatas.boxCoinPrice = AndroidInAppPurchaseManager.instance.inventory.GetProductDetails("speeddasher.boxcoins").PriceCurrencyCode +
+        " " + AndroidInAppPurchaseManager.instance.inventory.GetProductDetails("speeddasher.boxcoins").Price.ToString("f2");
     }
 	
 	void ScreenFaderFadeIn(float time, TweenCallback onCompletedCB)

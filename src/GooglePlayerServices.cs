@@ -11,12 +11,12 @@ public static class GooglePlayerServices
 
 	public static void Init ()
 	{
-		SA_Singleton<GooglePlayManager>.Instance.Connect();
+		GooglePlayManager.Instance.Connect();
 	}
 
 	public static void DestroyConnection ()
 	{
-		SA_Singleton<GooglePlayManager>.Instance.Disconnect();
+		GooglePlayManager.Instance.Disconnect();
 	}
 
 	/// <summary>
@@ -26,32 +26,32 @@ public static class GooglePlayerServices
 	{
 		if (board == 0)
 		{
-			SA_Singleton<GooglePlayManager>.Instance.SubmitScore(distanceLeaderboardID, Mathf.CeilToInt(GameDatas.recordDistance));
+			GooglePlayManager.Instance.SubmitScore(distanceLeaderboardID, Mathf.CeilToInt(GameDatas.recordDistance));
 		}
 		else if (board == 1)
 		{
-			SA_Singleton<GooglePlayManager>.Instance.SubmitScore(crashLeaderboardID, GameDatas.recordGolemOneRound);
+			GooglePlayManager.Instance.SubmitScore(crashLeaderboardID, GameDatas.recordGolemOneRound);
 		}
 	}
 
 	public static void showAchievementsUI ()
 	{
-		SA_Singleton<GooglePlayManager>.Instance.ShowAchievementsUI();
+		GooglePlayManager.Instance.ShowAchievementsUI();
 	}
 
 	public static void showLeaderBoardsUI ()
 	{
-		SA_Singleton<GooglePlayManager>.Instance.ShowLeaderBoardsUI();
+		GooglePlayManager.Instance.ShowLeaderBoardsUI();
 	}
 
 	public static void ResetBoard ()
 	{
-		SA_Singleton<GooglePlayManager>.Instance.ResetLeaderBoard(distanceLeaderboardID);
-		SA_Singleton<GooglePlayManager>.Instance.ResetLeaderBoard(crashLeaderboardID);
+		GooglePlayManager.Instance.ResetLeaderBoard(distanceLeaderboardID);
+		GooglePlayManager.Instance.ResetLeaderBoard(crashLeaderboardID);
 	}
 
 	public static void ResetAllAchievements ()
 	{
-		SA_Singleton<GooglePlayManager>.Instance.ResetAllAchievements();
+		GooglePlayManager.Instance.ResetAllAchievements();
 	}
 }

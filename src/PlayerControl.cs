@@ -606,7 +606,7 @@ public class PlayerControl : MonoBehaviour {
             {
                 GameDatas.achievement3 = 1;
                 GameManager.ShowInfo("Newbie Crasher achieved", true);
-                SA_Singleton<GooglePlayManager>.Instance.UnlockAchievement(GameDatas.achievement3Str);
+                GooglePlayManager.Instance.UnlockAchievement(GameDatas.achievement3Str);
             }
         }
 

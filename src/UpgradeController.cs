@@ -85,7 +85,7 @@ public class UpgradeController : MonoBehaviour {
 		if (GameDatas.achievement6 == 0 && (GameDatas.shopSuperModeLevel +GameDatas.shopInvisibleModeLevel+GameDatas.shopDoubleCreditModeLevel+GameDatas.shopMagnetModeLevel) > 2) {
 			GameDatas.achievement6 = 1;
 			GameManager.ShowInfo("Beginner Skill achieved",true);
-			SA_Singleton<GooglePlayManager>.Instance.UnlockAchievement(GameDatas.achievement6Str);
+			GooglePlayManager.Instance.UnlockAchievement(GameDatas.achievement6Str);
 		}
 	}
 

@@ -308,7 +308,7 @@ public class RunTests : GameTest
 		Assert.Equal(1, GameDatas.totalCoinNum);
 		Assert.Equal(distance, GameDatas.recordDistance);
 		Assert.Equal(1, GoogleMobileAd.InterstitialsShown);
-		Assert.Equal(Mathf.CeilToInt(distance), SA_Singleton<GooglePlayManager>.Instance.Scores.Values.Max());
+		Assert.Equal(Mathf.CeilToInt(distance), GooglePlayManager.Instance.Scores.Values.Max());
 		Wait(2.5f);
 		var popup = GameScene.Live<GameOverPopup>();
 		Assert.Equal("1", popup.creditText.text);

@@ -9,7 +9,7 @@ using Xunit;
 
 public class ServicesTests : GameTest
 {
-	static GooglePlayManager PlayGames { get { return SA_Singleton<GooglePlayManager>.Instance; } }
+	static GooglePlayManager PlayGames { get { return GooglePlayManager.Instance; } }
 
 	void Run(int frames) { Program.Run(Scene, frames); }
 

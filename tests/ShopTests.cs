@@ -5,7 +5,7 @@ using Xunit;
 
 public class ShopTests : GameTest
 {
-	static AndroidInAppPurchaseManager Store { get { return SA_Singleton<AndroidInAppPurchaseManager>.Instance; } }
+	static AndroidInAppPurchaseManager Store { get { return AndroidInAppPurchaseManager.Instance; } }
 	static readonly string[] Kinds = { "super", "invisible", "double", "magnet" };
 
 	static T Live<T>() where T : Component { return GameScene.Live<T>(); }
@@ -134,7 +134,7 @@ public class ShopTests : GameTest
 		Press("upgrade-super");
 		Assert.Equal((2, 0), (GameDatas.shopSuperModeLevel, GameDatas.totalCoinNum));
 		Assert.Equal(1, GameDatas.achievement6);
-		Assert.Contains(GameDatas.achievement6Str, SA_Singleton<GooglePlayManager>.Instance.UnlockedAchievements);
+		Assert.Contains(GameDatas.achievement6Str, GooglePlayManager.Instance.UnlockedAchievements);
 		Assert.Equal("Beginner Skill achieved", Scene.Manager.infoText.text);
 		Press("upgrade-invisible");
 		Assert.NotNull(Live<CreditShopPopup>());
