@@ -36,7 +36,7 @@ namespace BradaVik.Level
 
 			timeUsed += Time.deltaTime;
 			// The angle follows a sine: 0, maxAngle, 0, -maxAngle over one period.
-			float newAngle = maxAngle * (float)System.Math.Sin (2 * System.Math.PI * timeUsed / period);
+			float newAngle = maxAngle * Mathf.Sin (2 * Mathf.PI * timeUsed / period);
 			Bob.RotateAround (transform.position, swingAxis, newAngle - angle);
 			angle = newAngle;
 		}
